@@ -1,0 +1,548 @@
+#pragma warning disable 1591
+
+namespace ObneRix.Shared
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Linq;
+	using System.Net.Http;
+	using System.Net.Http.Json;
+	using System.Threading.Tasks;
+	using Microsoft.AspNetCore.Components;
+	using Microsoft.AspNetCore.Components.Forms;
+	using Microsoft.AspNetCore.Components.Routing;
+	using Microsoft.AspNetCore.Components.Web;
+	using Microsoft.AspNetCore.Components.Web.Virtualization;
+	using Microsoft.AspNetCore.Components.WebAssembly.Http;
+	using Microsoft.JSInterop;
+	using ObneRix;
+	using ObneRix.Shared;
+	using Microsoft.Extensions.Localization;
+	using NorsaNex.Services;
+	using ObneRix.Resources;
+	using Blazored.LocalStorage;
+	using System.Text.Json;
+	using Microsoft.AspNetCore.Localization;
+	using System.Globalization;
+	using NorsaNex.Services.IService;
+	using Newtonsoft.Json;
+	using Models.Order;
+	using Models.Costumer;
+	using Models;
+	using Models.MenuModels;
+	using static System.Net.WebRequestMethods;
+	using System.Net.NetworkInformation;
+	using System.Security.Policy;
+	using System.Runtime.InteropServices.JavaScript;
+	using Models.Regions;
+
+#nullable restore
+	[global::Microsoft.AspNetCore.Components.Layout(typeof(global::ObneRix.Shared.Layouts.MobileLayoutNoAppBar))]
+	[global::Microsoft.AspNetCore.Components.RouteAttribute("/mobileMap")]
+	[global::Microsoft.AspNetCore.Components.RouteAttribute("/mobileMap/{redirectUrl}")]
+	public class _mapInMobile : global::Microsoft.AspNetCore.Components.ComponentBase
+	{
+		private const string cssScope = "b-roclwp58ag";
+
+		#pragma warning disable 1998
+		protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+		{
+			void inputGroup(int region, string inputId, bool disabled, string type, Action<ChangeEventArgs> check, string label)
+			{
+				__builder.OpenRegion(region);
+				__builder.OpenElement(0, "div");
+				__builder.AddAttribute(1, "class", "group");
+				__builder.AddAttribute(2, cssScope);
+				__builder.OpenElement(3, "input");
+				if (inputId is not null)
+				{
+					__builder.AddAttribute(4, "id", inputId);
+				}
+				__builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
+				__builder.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
+				__builder.AddAttribute(7, "disabled", disabled);
+				__builder.AddAttribute(8, "required", "");
+				__builder.AddAttribute(9, "type", type);
+				__builder.AddAttribute(10, "class", "input");
+				__builder.AddAttribute(11, cssScope);
+				__builder.CloseElement();
+				if (label is not null)
+				{
+					__builder.AddMarkupContent(12, "\n");
+					__builder.OpenElement(13, "label");
+					__builder.AddAttribute(14, cssScope);
+					__builder.AddContent(15, label);
+					__builder.CloseElement();
+				}
+				__builder.CloseElement();
+				__builder.CloseRegion();
+			}
+
+			__builder.AddMarkupContent(0, "<div id=\"yandexMapMobile\" style=\"height:100%; width:inherit;\" b-roclwp58ag></div>\n\n");
+
+			// Delivery point form
+			__builder.OpenElement(1, "div");
+			__builder.AddAttribute(2, "id", "locationConfirmModal");
+			__builder.AddAttribute(3, "class", "confirm-location-modal");
+			__builder.AddAttribute(4, "style", "z-index:2");
+			__builder.AddAttribute(5, cssScope);
+
+			__builder.OpenElement(6, "div");
+			__builder.AddAttribute(7, cssScope);
+			__builder.OpenElement(8, "span");
+			__builder.AddAttribute(9, "style", "font-size:16px; font-weight:700; padding-bottom:25px;");
+			__builder.AddAttribute(10, cssScope);
+			__builder.AddContent(11, (string)localizer["Delivery address"]);
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.AddMarkupContent(12, "\n");
+
+			inputGroup(13, "addressInputMobile", true, "text", addressCheck, null);
+			__builder.AddMarkupContent(14, "\n");
+
+			__builder.OpenElement(15, "div");
+			__builder.AddAttribute(16, "style", "display:grid; grid-template-columns:1fr 1fr 1fr; column-gap:15px;");
+			__builder.AddAttribute(17, cssScope);
+			inputGroup(18, null, false, "number", apratmantCheck, (string)localizer["Entrance"]);
+			__builder.AddMarkupContent(19, "\n");
+			inputGroup(20, null, false, "number", floorCheck, (string)localizer["Floor"]);
+			__builder.AddMarkupContent(21, "\n");
+			inputGroup(22, null, false, "number", roomCheck, (string)localizer["Apartment"]);
+			__builder.CloseElement();
+			__builder.AddMarkupContent(23, "\n");
+
+			__builder.OpenElement(24, "div");
+			__builder.AddAttribute(25, "style", "display:flex; flex-direction:column; padding-bottom:80px;");
+			__builder.AddAttribute(26, cssScope);
+			inputGroup(27, null, false, "text", commentCheck, (string)localizer["Delivery comment"]);
+			__builder.CloseElement();
+			__builder.AddMarkupContent(28, "\n");
+
+			__builder.OpenElement(29, "button");
+			__builder.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConfirmDeliveryPoint));
+			__builder.AddAttribute(31, "class", "red-button full-width");
+			__builder.AddAttribute(32, "style", "background-color:" + (confirmAble ? "#E52D2B;" : "#9F9F9F;"));
+			__builder.AddAttribute(33, cssScope);
+			__builder.AddContent(34, (string)localizer["ConfirmLocation"]);
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.AddMarkupContent(35, "\n\n");
+
+			// Location error modal
+			__builder.OpenElement(36, "div");
+			__builder.AddAttribute(37, "class", "modal-background space-padding ");
+			__builder.AddAttribute(38, "style", "display: " + infoModal + "; z-index:2;");
+			__builder.AddAttribute(39, cssScope);
+			__builder.OpenElement(40, "div");
+			__builder.AddAttribute(41, "class", "modal-reg");
+			__builder.AddAttribute(42, cssScope);
+
+			__builder.OpenElement(43, "div");
+			__builder.AddAttribute(44, "class", "modal-header");
+			__builder.AddAttribute(45, cssScope);
+			__builder.OpenElement(46, "span");
+			__builder.AddAttribute(47, "style", "font-weight:700; font-size:18px;");
+			__builder.AddAttribute(48, cssScope);
+			__builder.AddContent(49, (string)localizer["Information"]);
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.AddMarkupContent(50, "\n");
+
+			__builder.OpenElement(51, "div");
+			__builder.AddAttribute(52, "style", "width:100%; padding:1rem;");
+			__builder.AddAttribute(53, cssScope);
+			__builder.OpenElement(54, "span");
+			__builder.AddAttribute(55, "style", "font-size:16px");
+			__builder.AddAttribute(56, cssScope);
+			__builder.AddContent(57, error?.error);
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.AddMarkupContent(58, "\n");
+
+			__builder.OpenElement(59, "div");
+			__builder.AddAttribute(60, "class", "modal-footer");
+			__builder.AddAttribute(61, "style", "padding:0px; margin:0px; display:flex; flex-direction:row;");
+			__builder.AddAttribute(62, cssScope);
+			__builder.OpenElement(63, "div");
+			__builder.AddAttribute(64, "style", "padding:0.9rem");
+			__builder.AddAttribute(65, "class", "full-width");
+			__builder.AddAttribute(66, cssScope);
+			__builder.OpenElement(67, "button");
+			__builder.AddAttribute(68, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, unSelectClearDeliveryPoint));
+			__builder.AddAttribute(69, "style", "background-color:#E52D2B; cursor: pointer");
+			__builder.AddAttribute(70, "class", "red-button full-width card-shadow");
+			__builder.AddAttribute(71, cssScope);
+			__builder.AddContent(72, (string)localizer["Ok"]);
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.CloseElement();
+
+			__builder.CloseElement();
+			__builder.CloseElement();
+			__builder.AddMarkupContent(73, "\n\n");
+
+			__builder.OpenComponent<_infoModal>(74);
+			__builder.AddAttribute(75, "title", (string)localizer["Information"]);
+			__builder.AddAttribute(76, "content", error?.error);
+			__builder.AddAttribute(77, "buttonOkContent", "Ok");
+			__builder.AddAttribute(78, "display", infoModalGlobal);
+			__builder.AddAttribute(79, "method", (Action)closeInfoModal);
+			__builder.CloseComponent();
+			__builder.AddMarkupContent(80, "\n\n");
+
+			__builder.OpenComponent<_infoModal>(81);
+			__builder.AddAttribute(82, "title", (string)localizer["Information"]);
+			__builder.AddAttribute(83, "content", error?.error);
+			__builder.AddAttribute(84, "display", regionErrorModal);
+			__builder.AddAttribute(85, "cancelButtonContent", (string)localizer["No"]);
+			__builder.AddAttribute(86, "buttonOkContent", (string)localizer["Yes"]);
+			__builder.AddAttribute(87, "isCancelVisible", true);
+			__builder.AddAttribute(88, "cancelMethod", (Action)closeRegionInfoModal);
+			__builder.AddAttribute(89, "method", (Action)changeUserRegion);
+			__builder.CloseComponent();
+			__builder.AddMarkupContent(90, "\n\n");
+
+			__builder.OpenComponent<ComonPages._zoomContollerButtons>(91);
+			__builder.CloseComponent();
+		}
+		#pragma warning restore 1998
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private IJSRuntime jSRuntime { get; set; }
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private IMenuService menuService { get; set; }
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private ILocalStorageService localStorageService { get; set; }
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private ICostumerService costumerService { get; set; }
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private NavigationManager navigationManager { get; set; }
+		[global::Microsoft.AspNetCore.Components.InjectAttribute] private CommonMethodService commonMethodService { get; set; }
+		[global::Microsoft.AspNetCore.Components.Parameter] public string redirectUrl { get; set; }
+		protected override async Task OnAfterRenderAsync(bool firstRender)
+		{
+			if (firstRender && jSRuntime is not null)
+			{
+				try
+				{
+					if(commonMethodService is not null)
+					{
+						orderDetailsView = new();
+						addressStatus = true;
+
+
+						var DotNetReference = DotNetObjectReference.Create(this);
+						string yourAddress = localizer["Your address"];
+						string clarifying = localizer["Clarifying..."];
+						string confirm = localizer["Confirm"];
+						regionData = await commonMethodService.GetUserRegion();
+						string region = regionData?.RegionName ?? "Tashkent";
+						// Calling JavaScript to load Yandex Maps
+						await jSRuntime.InvokeVoidAsync("initMobileMap", DotNetReference , yourAddress , clarifying , confirm ,region );
+					}
+				}
+				catch (Exception ex)
+				{
+				}
+			}
+		}
+
+		private double convertByLocation(string text, bool isrepeat = false)  
+        {
+			double test;
+			if(double.TryParse(text,out test) && (test is < 1000))
+			{
+				return test;
+			}
+
+			if (text.Contains(","))
+			{
+				text = text.Replace(",", ".");
+
+			}
+			else if (text.Contains("."))
+			{
+				text = text.Replace(".", ",");
+			}
+
+
+			if (isrepeat)
+			{
+				return 0;
+			}
+
+			return convertByLocation(text, true);
+        }
+
+
+
+
+		private async Task LoadYandexMaps()
+		{
+			// Calling JavaScript to load Yandex Maps
+			try
+			{
+				if (jSRuntime is not null)
+				{
+					await jSRuntime.InvokeVoidAsync("initMobileMap");
+				}
+			}
+			catch (Exception ex)
+			{
+			}
+		}
+
+
+		[JSInvokable("getDeliverCords")]
+		public void getDeliverCords(string address, double lat, double longtitude ,string regionName)
+		{
+			if (orderDetailsView is not null)
+			{
+				orderDetailsView.address = address;
+				orderDetailsView.latitude = lat;
+				orderDetailsView.longitude = longtitude;
+				orderDetailsView.regionName = regionName;
+			}
+		}
+
+		private async Task ConfirmDeliveryPoint()
+		{
+
+			try
+			{
+				if (orderDetailsView is not null && confirmAble is true)
+				{
+
+					customerID customer = new();
+
+					IList<RegionsList> regionLists = new List<RegionsList>();
+
+					// Fetch regions
+					regionLists = await menuService.GetRegionsList(2);
+
+					int regionId = regionData?.RegionId ?? 0;
+
+					Models.Helper.Place place = new Models.Helper.Place();
+					place.address = orderDetailsView?.address;
+					place.id = Guid.NewGuid();
+					place.name = orderDetailsView.name;
+					place.region = orderDetailsView.regionName;
+
+					(string nameoFCurrentRegion, 
+						string nearestRegion,
+						string regionCheker,
+						int? tobeChangedRegionId,
+						string tobeChangedRegionName) 
+						= (await commonMethodService.GetUserRegionAndSelectedRegion(place));
+
+
+					_regionIdTobeChanged = tobeChangedRegionId;
+					_regionNameToBechanged = tobeChangedRegionName;
+
+
+					place.region = place.region ?? nameoFCurrentRegion;
+
+					if (place.region.Contains(regionCheker) || place.address.Contains(regionCheker) || place.region.Contains(regionCheker))
+					{
+						if (localStorageService is not null && menuService is not null)
+						{
+							customer = await localStorageService.GetItemAsync<customerID>(localStorageKeys.customerID);
+
+							menuModel = await menuService.GetMenu(orderDetailsView?.longitude, orderDetailsView?.latitude, 1, orderDetailsView.orderType ?? 0, contacts: customer?.customerId , regionId);
+						}
+
+						var format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
+						format.NumberGroupSeparator = " ";
+
+						if (orderDetailsView is not null && menuModel is not null)
+						{
+							orderDetailsView.orderType = 0;
+							orderDetailsView._isConfirmed = true;
+							orderDetailsView.deliveryDuration = menuModel.deliveryDuration;
+							orderDetailsView.deliveryPrice = menuModel.priceOfDelivery;
+							orderDetailsView.regionId = regionId;
+							orderDetailsView.deliveryPriceStr = String.Format(format, "{0:N0}", menuModel.priceOfDelivery);
+						}
+						string orderPlace = JsonConvert.SerializeObject(orderDetailsView);
+						localStorageService?.SetItemAsync<string>(localStorageKeys.orderDetails, orderPlace);
+						jSRuntime?.InvokeVoidAsync("putText", "deliveryText", localizer["Delivery"] );
+
+
+						if (redirectUrl is null)
+						{
+							navigationManager?.NavigateTo("Home", true);
+						}
+						else
+						{
+							navigationManager?.NavigateTo(redirectUrl);
+						}
+
+
+					}
+					else
+					{
+						error = new();
+
+						if( ! string.IsNullOrEmpty(nearestRegion) )
+						{
+							regionErrorModal = "grid";
+							error.error = localizer["DifferentRegion"].Value
+								.Replace("regionName", nameoFCurrentRegion)
+								.Replace("currentRegion", nearestRegion);
+
+						} else
+						{
+                            infoModalGlobal = "grid";
+
+                            error.error = localizer["NoDeliveryServiceInSelectedRegion"];
+                        }
+
+                        StateHasChanged();
+					}
+
+
+				}
+			}
+			catch (Exception ex)
+			{
+
+				error = new();
+                if (string.IsNullOrEmpty(ex.Message))
+				{
+					error.error = $"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
+				}
+				else
+				{
+					this.error = JsonConvert.DeserializeObject<Error>(ex.Message);
+					infoModalGlobal = "grid";
+					StateHasChanged();
+				}
+			}
+		}
+
+
+        private void changeUserRegion()
+        {
+			RegionsList tobeChabgedRegion = new RegionsList();
+
+			tobeChabgedRegion.name = _regionNameToBechanged;
+			tobeChabgedRegion.id = _regionIdTobeChanged;
+
+			commonMethodService.requestRegionChange(tobeChabgedRegion);
+
+        }
+        private void closeRegionInfoModal()
+        {
+			regionErrorModal = "none";
+        }
+        private void closeInfoModal()
+        {
+			infoModalGlobal = "none";
+        }
+
+        private void unSelectClearDeliveryPoint()
+		{
+			infoModal = "none";
+		}
+
+
+		[JSInvokable("couldNotFindUserLocationError")]
+		public void couldNotFindUserLocationError()
+		{
+			infoModal = "grid";
+
+			error = new Error();
+			error.error = localizer["couldNotFindUserLocation"];
+
+			StateHasChanged();
+		}
+
+		[JSInvokable("backToOrderChoosePage")]
+		public void backToOrderChoosePage()
+		{
+			navigationManager?.NavigateTo("/ordertype", false);
+		}
+
+		private Models.Costumer.CustomerDetails customerDetails = new Models.Costumer.CustomerDetails();
+		private Models.Order.OrderDetailsViewModal orderDetailsView { get; set; } = new Models.Order.OrderDetailsViewModal();
+		private Models.MenuModels.ResponseGetMenuModel menuModel { get; set; } = new ResponseGetMenuModel();
+		private Error error { get; set; } = new Error();
+
+		Models.Helper.savedUserRegionData regionData = new Models.Helper.savedUserRegionData();
+
+
+		private string infoModal = "none";
+
+		private string regionErrorModal = "none";
+		private string infoModalGlobal = "none";
+
+		private int? _regionIdTobeChanged;
+		private string _regionNameToBechanged = "none";
+
+		// FORM 
+		private void addressCheck(ChangeEventArgs value)
+		{
+			addressStatus = (!string.IsNullOrEmpty(value?.Value?.ToString()) && value?.Value?.ToString()?.Length >= 5) ? true : false;
+
+			confirmAble = (addressStatus && apartmentStatus && floorStatus && roomStatus && commentStatus )? true : false;
+
+
+			if (orderDetailsView is not null)
+			{
+				if (value?.Value?.ToString() is not null)
+				{
+					orderDetailsView.address = value.Value.ToString();
+				}
+			}
+
+		}
+		private void apratmantCheck(ChangeEventArgs value)
+		{
+			apartmentStatus = (!string.IsNullOrEmpty(value?.Value?.ToString()) && value?.Value?.ToString()?.Length >= 1) ? true : false;
+
+			confirmAble = (addressStatus && apartmentStatus && floorStatus && roomStatus && commentStatus) ? true : false;
+		}
+		private void floorCheck(ChangeEventArgs value)
+		{
+			floorStatus = (!string.IsNullOrEmpty(value?.Value?.ToString()) && value?.Value?.ToString()?.Length >= 1) ? true : false;
+
+			confirmAble = (addressStatus && apartmentStatus && floorStatus && roomStatus && commentStatus) ? true : false;
+
+		}
+		private void roomCheck(ChangeEventArgs value)
+		{
+			roomStatus = (!string.IsNullOrEmpty(value?.Value?.ToString()) && value?.Value?.ToString()?.Length >= 1) ? true : false;
+
+			confirmAble = (addressStatus && apartmentStatus && floorStatus && roomStatus && commentStatus) ? true : false;
+
+		}
+		private void commentCheck(ChangeEventArgs value)
+		{
+			commentStatus = (!string.IsNullOrEmpty(value?.Value?.ToString()) && value?.Value?.ToString()?.Length >= 5) ? true : false;
+			confirmAble = (addressStatus && apartmentStatus && floorStatus && roomStatus && commentStatus) ? true : false;
+
+			if (orderDetailsView is not null)
+			{
+				if (value?.Value?.ToString() is not null)
+				{
+					orderDetailsView.addressComment = value.Value.ToString();
+				}
+			}
+		}
+
+		[Inject] private IStringLocalizer<ObneRix.Resources.Resource> localizer { get; set; }
+
+		public _mapInMobile()
+		{
+			
+			
+		}
+
+        private bool addressStatus;
+		private bool apartmentStatus;
+		private bool floorStatus;
+		private bool roomStatus;
+		private bool commentStatus;
+		private bool confirmAble;
+
+        private List<Models.Helper.Place> places = new List<Models.Helper.Place>();
+
+
+
+    }
+}
+#pragma warning restore 1591
