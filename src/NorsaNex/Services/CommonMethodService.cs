@@ -392,7 +392,7 @@ namespace NorsaNex.Services
             return permissionGranted;
         }
 
-        public async Task<(bool, string)> getCustomerId()
+        public async Task<(bool isCustomerIdExist, string customerId)> getCustomerId()
         {
             try
             {

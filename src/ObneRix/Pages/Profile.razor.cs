@@ -5,7 +5,6 @@ using Microsoft.JSInterop;
 using Microsoft.Extensions.Localization;
 using Models;
 using Models.Costumer;
-using Models.Recommendation;
 using Newtonsoft.Json;
 using NorsaNex.Services.IService;
 using NorsaNex.Pages;

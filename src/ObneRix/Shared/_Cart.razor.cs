@@ -178,12 +178,12 @@ namespace ObneRix.Shared
                         {
                             isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == 200 ? true : false;
                             var tuppleForLanguage = await commonMethodService.getCustomerId();
-                            var userLanguage = tuppleForLanguage.language;
+                            var userLanguage = tuppleForLanguage.customerId;
                             var regionIdForMenuRequest = regionData?.RegionId ?? 0;
                             if (menuService != null)
                             {
                                 menuModal = await menuService.GetMenu(orderDetailsView?.longitude, orderDetailsView?.latitude, 1,
-                                    orderDetailsView?.orderType ?? 0, kind: userLanguage, regionId: regionIdForMenuRequest, useCache: false);
+                                    orderDetailsView?.orderType ?? 0, customerId: userLanguage, regionId: regionIdForMenuRequest);
                             }
                             if(menuModal != null)
                             {
@@ -571,6 +571,46 @@ namespace ObneRix.Shared
             catch (Exception ex)
             {
                 return new CreateOrder();
+            }
+        }
+        private async void confirmOrder()
+        {
+            if (paymentType == 3 && !numberCheck) return;
+            try
+            {
+                createOrder = await makeOrderModal();
+                createOrder.paymentPhone = createOrder?.paymentPhone?.Replace("+", "").Replace("(", "").Replace(")", "").Replace(" ", "");
+                createOrder.plannedDateTime = plannedDateTime != null ? DateTime.Today.Add(plannedDateTime.Value.ToTimeSpan()).ToString("yyyy-MM-ddTHH:mm:ss.fffZ") : null;
+
+                if (createOrder?.paymentTypeId == 0 && stateContainer?.totalAmountdbl > 300000) // cash
+                {
+                    ifCashOrderCreateAble = true;
+                    StateHasChanged();
+                }
+                else if ((await commonMethodService.getCustomerId()).isCustomerIdExist)
+                {
+                    createOrder.order.regionId = createOrder?.order?.regionId ?? 0;
+                    responseCreateOrder = await costumerService.CreateOrder(createOrder);
+                    if (responseCreateOrder?.number is not null)
+                    {
+                        await localStorageService.RemoveItemAsync(localStorageKeys.orderDetails);
+                        await localStorageService.RemoveItemAsync(localStorageKeys.CartItems);
+                        isDelivery = createOrder?.order?.orderTypeId == 0;
+                        isCash = createOrder?.paymentTypeId == 0;
+                        deliveryOrPreparationTime = CalculateDeliveryOrPreparationTime();
+                        orderNumber = responseCreateOrder.number;
+                        confirmOrderTitle = generateInfoModalTitle();
+                        deliveryConfirmModal = "none";
+                        confirmedOrderInfoModalDisplay = "flex";
+                        StateHasChanged();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                error = JsonConvert.DeserializeObject<Models.Error>(ex.Message);
+                infoModalGlobal = "grid";
+                StateHasChanged();
             }
         }
         private void closeInfoModal()

@@ -34,9 +34,6 @@ namespace ObneRix.Shared
     using NorsaNex.Services.IService;
     using NorsaNex.StateContainers;
     using ObneRix.Resources;
-    using ObneRix.Shared.Components.EmptyLists;
-    using ObneRix.Shared.Components.ModalComponents;
-    using ObneRix.Shared.Components.ModalComponents.ModalComponents.Basket;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -933,7 +930,7 @@ namespace ObneRix.Shared
                             }
                             // Loads the branch menu for the saved location, order type and region,
                             // with a region id of 0 when none is saved.
-                            menuModel = await menuService.GetMenu(longitude: orderDetailsView?.longitude, latitude: orderDetailsView?.latitude, culture?.id ?? 1, orderType: orderDetailsView?.orderType ?? 0, customerID?.customerId, regionId: orderDetailsView?.regionId ?? 0, orderByOpenState: true);
+                            menuModel = await menuService.GetMenu(longitude: orderDetailsView?.longitude, latitude: orderDetailsView?.latitude, culture?.id ?? 1, orderType: orderDetailsView?.orderType ?? 0, customerID?.customerId, regionId: orderDetailsView?.regionId ?? 0);
                             if (menuModel?.products is not null && products is not null)
                             {
                                 foreach (var item in products)

@@ -6,8 +6,6 @@
  * exactly 14 characters long.
  */
 using Blazored.LocalStorage;
-using ObneRix.Models.Constant;
-using ObneRix.Models.Localizer;
 using ObneRix.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

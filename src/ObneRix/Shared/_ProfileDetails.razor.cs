@@ -5,7 +5,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using Models;
 using Models.Costumer;
-using Models.RequestModels;
 using Models.StaticModels;
 using Newtonsoft.Json;
 using NorsaNex.Services;

@@ -6,8 +6,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using ObneRix.Models.Constant;
-using ObneRix.Models.Localizer;
 using ObneRix.Services;
 using System;
 using System.Runtime.CompilerServices;

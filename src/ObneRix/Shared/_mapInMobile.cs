@@ -22,7 +22,6 @@ namespace ObneRix.Shared
 	using ObneRix.Resources;
 	using Blazored.LocalStorage;
 	using System.Text.Json;
-	using Microsoft.AspNetCore.Localization;
 	using System.Globalization;
 	using NorsaNex.Services.IService;
 	using Newtonsoft.Json;
@@ -342,7 +341,7 @@ namespace ObneRix.Shared
 						{
 							customer = await localStorageService.GetItemAsync<customerID>(localStorageKeys.customerID);
 
-							menuModel = await menuService.GetMenu(orderDetailsView?.longitude, orderDetailsView?.latitude, 1, orderDetailsView.orderType ?? 0, contacts: customer?.customerId , regionId);
+							menuModel = await menuService.GetMenu(orderDetailsView?.longitude, orderDetailsView?.latitude, 1, orderDetailsView.orderType ?? 0, customerId: customer?.customerId , regionId);
 						}
 
 						var format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();

@@ -410,7 +410,7 @@ namespace ObneRix.Pages.MobileViewPages
                 totalAmount = stateContainer.totalAmount;
                 if (string.IsNullOrEmpty(totalAmount) || createOrder == null) navigationManager?.NavigateTo("account/cart", forceLoad: false, replace: false);
                 customerID = await localStorageService.GetItemAsync<customerID>(localStorageKeys.customerID);
-                customerDetails = await costumerService.getCustomerDetails(customerID.customerId);
+                customerDetails = await costumerService.getCustomerDetails(customerID.customerId, 1);
                 if (customerDetails == null)
                 {
                     localStorageService?.RemoveItemAsync(localStorageKeys.customerID);
@@ -450,7 +450,7 @@ namespace ObneRix.Pages.MobileViewPages
                     }
                     if (customerID != null)
                     {
-                        customerDetails = await costumerService.getCustomerDetails(customerID.customerId);
+                        customerDetails = await costumerService.getCustomerDetails(customerID.customerId, 1);
                         if (customerDetails == null)
                         {
                             localStorageService?.RemoveItemAsync(localStorageKeys.customerID);

@@ -7,7 +7,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using Models.DTOs;
 using Models.Helper;
 using NorsaNex.Services.IService;
 using ObneRix.Resources;

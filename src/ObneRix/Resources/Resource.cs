@@ -1,0 +1,5 @@
+namespace ObneRix.Resources;
+
+public class Resource
+{
+}

@@ -1,0 +1,5 @@
+namespace ObneRix.Services;
+
+public class CookieService
+{
+}

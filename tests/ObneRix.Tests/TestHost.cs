@@ -1,0 +1,69 @@
+using Blazored.LocalStorage;
+using Bunit;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Text.Json;
+
+namespace ObneRix.Tests;
+
+/// <summary>The back-end stand-in, started once on a loopback port with its clock at noon.</summary>
+public static class Backend
+{
+    public static readonly BackendStub.Clock Clock = new() { Fixed = DateTime.Today.AddHours(12) };
+    static readonly Lazy<string> url = new(() =>
+    {
+        var app = BackendStub.Backend.Create(new[] { "--urls", "http://127.0.0.1:0" }, Clock);
+        app.StartAsync().GetAwaiter().GetResult();
+        return app.Urls.First() + "/";
+    });
+    public static string Url => url.Value;
+}
+
+/// <summary>Local storage kept in memory, read and written the way Blazored's service does it.</summary>
+public class MemoryStorage : ILocalStorageService
+{
+    public readonly ConcurrentDictionary<string, string> Items = new();
+#pragma warning disable CS0067
+    public event EventHandler<ChangingEventArgs> Changing;
+    public event EventHandler<ChangedEventArgs> Changed;
+#pragma warning restore CS0067
+    public ValueTask ClearAsync(CancellationToken cancellationToken = default) { Items.Clear(); return default; }
+    public ValueTask<bool> ContainKeyAsync(string key, CancellationToken cancellationToken = default) => new(Items.ContainsKey(key));
+    public ValueTask<string> GetItemAsStringAsync(string key, CancellationToken cancellationToken = default) => new(Items.TryGetValue(key, out var value) ? value : null);
+    public async ValueTask<T> GetItemAsync<T>(string key, CancellationToken cancellationToken = default)
+    {
+        var text = await GetItemAsStringAsync(key);
+        if (string.IsNullOrWhiteSpace(text)) return default;
+        try { return JsonSerializer.Deserialize<T>(text); }
+        catch (JsonException) when (typeof(T) == typeof(string)) { return (T)(object)text; }
+    }
+    public ValueTask<string> KeyAsync(int index, CancellationToken cancellationToken = default) => new(Items.Keys.ElementAt(index));
+    public ValueTask<IEnumerable<string>> KeysAsync(CancellationToken cancellationToken = default) => new(Items.Keys);
+    public ValueTask<int> LengthAsync(CancellationToken cancellationToken = default) => new(Items.Count);
+    public ValueTask RemoveItemAsync(string key, CancellationToken cancellationToken = default) { Items.TryRemove(key, out _); return default; }
+    public async ValueTask RemoveItemsAsync(IEnumerable<string> keys, CancellationToken cancellationToken = default) { foreach (var key in keys) await RemoveItemAsync(key); }
+    public ValueTask SetItemAsStringAsync(string key, string data, CancellationToken cancellationToken = default) { Items[key] = data; return default; }
+    public ValueTask SetItemAsync<T>(string key, T data, CancellationToken cancellationToken = default) => SetItemAsStringAsync(key, JsonSerializer.Serialize(data));
+}
+
+/// <summary>A bunit context with the app's services as Program.cs registers them, pointed at the stand-in.</summary>
+public class AppTest : BunitContext
+{
+    public readonly MemoryStorage Storage = new();
+
+    public AppTest()
+    {
+        CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["Config:url"] = Backend.Url,
+            ["callCenterPhoneNumber:number"] = "+998 00 555 01 23",
+        }).Build();
+        Program.AddServices(Services, config);
+        Services.AddSingleton<ILocalStorageService>(Storage);
+    }
+}
