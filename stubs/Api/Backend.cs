@@ -89,11 +89,12 @@ public static class Backend
     public static WebApplication Create(string[] args, Clock clock)
     {
         var builder = WebApplication.CreateBuilder(args);
-        builder.Services.AddCors(o => o.AddDefaultPolicy(p => p.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
-        var app = builder.Build();
         var dir = AppContext.BaseDirectory;
         var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(dir, "seed.json")))!;
         var store = new Store(seed, clock);
+        builder.Services.AddSingleton(store);
+        builder.Services.AddCors(o => o.AddDefaultPolicy(p => p.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
+        var app = builder.Build();
         var placeholder = File.ReadAllBytes(Path.Combine(dir, "placeholder.png"));
         app.UseCors();
 

@@ -13,13 +13,15 @@ namespace ObneRix.Tests;
 public static class Backend
 {
     public static readonly BackendStub.Clock Clock = new() { Fixed = DateTime.Today.AddHours(12) };
-    static readonly Lazy<string> url = new(() =>
+    static readonly Lazy<WebApplication> app = new(() =>
     {
         var app = BackendStub.Backend.Create(new[] { "--urls", "http://127.0.0.1:0" }, Clock);
         app.StartAsync().GetAwaiter().GetResult();
-        return app.Urls.First() + "/";
+        return app;
     });
-    public static string Url => url.Value;
+    public static string Url => app.Value.Urls.First() + "/";
+    /// <summary>The SMS codes the stand-in made, by phone (it prints them on its console).</summary>
+    public static ConcurrentDictionary<string, string> Codes => app.Value.Services.GetRequiredService<BackendStub.Store>().codes;
 }
 
 /// <summary>Local storage kept in memory, read and written the way Blazored's service does it.</summary>
