@@ -65,6 +65,7 @@ public class AppTest : BunitContext
             ["Config:url"] = Backend.Url,
             ["callCenterPhoneNumber:number"] = "+998 00 555 01 23",
         }).Build();
+        Services.AddSingleton<IConfiguration>(config);
         Program.AddServices(Services, config);
         Services.AddSingleton<ILocalStorageService>(Storage);
     }

@@ -1,0 +1,130 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Models.Order;
+using Models.Restoraunts;
+using Newtonsoft.Json;
+using ObneRix.Pages;
+using ObneRix.Pages.MobileViewPages;
+using ObneRix.Shared;
+using ObneRix.Shared.Layouts;
+
+namespace ObneRix.Tests;
+
+/// <summary>The map jobs through the .NET side: the page, the callback the script calls, Confirm, the stored order details.</summary>
+public class MapTests : AppTest
+{
+    const string Place = "[{\"id\":\"5d1f0c9e-1a2b-4c3d-8e4f-001122334455\",\"name\":\"Bunyodkor 1\",\"address\":\"Узбекистан, Ташкент, Bunyodkor 1\",\"latitude\":41.2860,\"longitude\":69.2050}]";
+    static readonly ResponseRestaurantsList Registon = new() { id = "b-registon", name = "Registon", address = "Samarqand, Registon ko'chasi 5", latitude = 39.6550, longitude = 66.9757, regionId = 1 };
+
+    public MapTests()
+    {
+        JSInterop.Setup<Dictionary<string, int>>("getScreenSize").SetResult(new() { ["width"] = 1280, ["height"] = 900 });
+        Storage.Items[Models.localStorageKeys.userRegionData] = "{\"RegionId\":0,\"RegionName\":\"Toshkent\"}";
+    }
+
+    OrderDetailsViewModal Stored(Func<OrderDetailsViewModal, bool> done)
+    {
+        OrderDetailsViewModal details = null;
+        WaitForState(() => Storage.Items.TryGetValue(Models.localStorageKeys.orderDetails, out var json)
+            && done(details = JsonConvert.DeserializeObject<OrderDetailsViewModal>(JsonConvert.DeserializeObject<string>(json))), TimeSpan.FromSeconds(10));
+        return details;
+    }
+
+    void WaitForState(Func<bool> condition, TimeSpan timeout)
+    {
+        var end = DateTime.Now + timeout;
+        while (!condition())
+        {
+            Assert.True(DateTime.Now < end, "timed out");
+            Thread.Sleep(50);
+        }
+    }
+
+    IRenderedComponent<MobileLayout> OpenDesktopMap()
+    {
+        var cut = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
+        cut.InvokeAsync(() => cut.Instance.ShowModal());
+        WaitForState(() => JSInterop.Invocations.Any(i => i.Identifier == "initYandex"), TimeSpan.FromSeconds(5));
+        return cut;
+    }
+
+    [Fact]
+    public void Desktop_delivery_address_picked_on_the_map_is_confirmed()
+    {
+        var cut = OpenDesktopMap();
+        cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place, true));
+        cut.Find("#confirmGeoLocationButton").Click();
+
+        var details = Stored(d => d._isConfirmed);
+        Assert.Equal(0, details.orderType);
+        Assert.Equal("Узбекистан, Ташкент, Bunyodkor 1", details.address);
+        Assert.Equal("b-chilonzor", details.restaurantId);
+        Assert.Equal(10000, details.deliveryPrice);
+    }
+
+    [Fact]
+    public void Desktop_pickup_branch_picked_on_the_map_is_confirmed()
+    {
+        var cut = OpenDesktopMap();
+        cut.FindAll(".language-div .button")[1].Click();
+        cut.WaitForState(() => cut.Instance.restaurantsList != null);
+        cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
+        cut.FindAll("button").Single(b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location").Click();
+
+        var details = Stored(d => d._isConfirmed);
+        Assert.Equal(200, details.orderType);
+        Assert.Equal("b-registon", details.restaurantId);
+        Assert.Equal(0, details.deliveryPrice);
+    }
+
+    [Fact]
+    public void Mobile_delivery_address_found_on_ordertype_is_confirmed()
+    {
+        var cut = Render<OrderTypeChoosePage>();
+        cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place));
+        cut.WaitForElement(".middle-ordertype .card-shadow").Click();
+        cut.InvokeAsync(() => cut.Instance.confirmDeliveryPoint());
+
+        var details = Stored(d => d._isConfirmed);
+        Assert.Equal(0, details.orderType);
+        Assert.Equal("Узбекистан, Ташкент, Bunyodkor 1", details.address);
+        Assert.Equal(10000, details.deliveryPrice);
+    }
+
+    [Fact]
+    public void Mobile_map_address_is_confirmed_after_the_details_are_filled()
+    {
+        var cut = Render<_mapInMobile>();
+        cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
+        var inputs = cut.FindAll("#locationConfirmModal input");
+        foreach (var input in inputs.Where(i => i.GetAttribute("disabled") == null))
+            input.Input("Entrance 12");
+        cut.FindAll("#locationConfirmModal button").Last().Click();
+
+        var details = Stored(d => d._isConfirmed);
+        Assert.Equal(0, details.orderType);
+        Assert.Equal("Узбекистан, Ташкент, 41.28600, 69.20500", details.address);
+        Assert.Equal(10000, details.deliveryPrice);
+    }
+
+    [Fact]
+    public void Mobile_pickup_branch_picked_on_the_map_is_confirmed()
+    {
+        var cut = Render<_mapInMobileRestourants>();
+        cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
+        cut.Find("#takeAwayConfirmModal button").Click();
+
+        var details = Stored(d => d._isConfirmed);
+        Assert.Equal(200, details.orderType);
+        Assert.Equal("b-registon", details.restaurantId);
+    }
+
+    [Fact]
+    public void Branches_map_gets_every_branch()
+    {
+        var cut = Render<Branches>();
+        cut.WaitForElement(".white-button-branch").Click();
+        WaitForState(() => JSInterop.Invocations["initBranchesMap"].Count == 1, TimeSpan.FromSeconds(5));
+        Assert.Equal(6, ((IEnumerable<ResponseRestaurantsList>)JSInterop.Invocations["initBranchesMap"].Single().Arguments[0]).Count());
+    }
+}
