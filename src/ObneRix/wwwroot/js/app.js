@@ -11,7 +11,7 @@
         const address = geoObject.getAddressLine();
         let h = 0x811c9dc5;
         for (const c of address + lat + lon) h = Math.imul(h ^ c.charCodeAt(0), 0x01000193) >>> 0;
-        const hex = (h.toString(16).padStart(8, "0") + (h ^ 0x5bd1e995).toString(16).padStart(8, "0")).repeat(2);
+        const hex = (h.toString(16).padStart(8, "0") + ((h ^ 0x5bd1e995) >>> 0).toString(16).padStart(8, "0")).repeat(2);
         const id = `${hex.slice(0, 8)}-${hex.slice(8, 12)}-4${hex.slice(13, 16)}-8${hex.slice(17, 20)}-${hex.slice(20, 32)}`;
         return { id, name: geoObject.properties.get("name"), address, latitude: lat, longitude: lon, region: geoObject.getAdministrativeAreas()[0] };
     }
@@ -23,6 +23,19 @@
             return places;
         });
     }
+
+    // Answers only the newest query.
+    function search(text, answer) {
+        const seq = ++state.search;
+        const done = places => { if (seq === state.search) answer(places); };
+        ymaps.ready(() => geocodePlaces(text).then(done, () => done([])));
+    }
+
+    // A press on a search result or on Confirm keeps the focus in the search box: a blur would fire its change event,
+    // whose new search empties the list and the selection before the click lands.
+    document.addEventListener("mousedown", e => {
+        if (e.target.closest && e.target.closest(".cover-map-items-street-and-branches, #confirmGeoLocationButton, .middle-ordertype")) e.preventDefault();
+    }, true);
 
     function regionCentre(region) {
         return ymaps.geocode(region || "Ташкент", { results: 1 }).then(res => res.geoObjects.get(0).geometry.getCoordinates());
@@ -199,9 +212,7 @@
         },
 
         searchPl(text, ref) {
-            const seq = ++state.search;
-            const answer = places => { if (seq === state.search) ref.invokeMethodAsync("SearchPlacesCallback", JSON.stringify(places), false); };
-            ymaps.ready(() => geocodePlaces(text).then(answer, () => answer([])));
+            search(text, places => ref.invokeMethodAsync("SearchPlacesCallback", JSON.stringify(places), false));
         },
 
         getAddress() { return state.pcAddress || ""; },
@@ -216,9 +227,7 @@
 
         searchPlacesMobileInit(ref, regionName) { state.mobileRegion = regionName; },
         searchPlacesMobile(text, ref) {
-            const seq = ++state.search;
-            const answer = places => { if (seq === state.search) ref.invokeMethodAsync("SearchPlacesCallback", JSON.stringify(places)); };
-            ymaps.ready(() => geocodePlaces(text).then(answer, () => answer([])));
+            search(text, places => ref.invokeMethodAsync("SearchPlacesCallback", JSON.stringify(places)));
         },
 
         // The mobile delivery map: the point is the map's centre; Confirm hands it to .NET and opens the details form.
