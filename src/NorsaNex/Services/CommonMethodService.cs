@@ -317,7 +317,7 @@ namespace NorsaNex.Services
 
                 string cultureSerialized = JsonConvert.SerializeObject(modal);
                 localStorageService?.SetItemAsync(localStorageKeys.culture, cultureSerialized);
-                int lngID = culture == "uz" ? 1 : culture == "en" ? 3 : 2;
+                int lngID = culture.StartsWith("uz") ? 1 : culture.StartsWith("en") ? 3 : 2;
                 httpRequestsService.ChangeLanguage(lngID);
 
                 if (menuService != null)

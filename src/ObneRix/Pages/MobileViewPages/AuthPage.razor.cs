@@ -114,7 +114,7 @@ namespace ObneRix.Pages.MobileViewPages
             {
                 if (url != null)
                 {
-                    navigationManager?.NavigateTo($"{url}{url2}", false);
+                    navigationManager?.NavigateTo($"{url}/{url2}".TrimEnd('/'), false);
                 }
                 else
                 {

@@ -589,7 +589,10 @@ namespace ObneRix.Shared.Layouts
             builder.AddAttribute(301, "class", "middle");
             builder.OpenElement(303, "div");
             builder.AddAttribute(304, "style", "height:100%; grid-column-start: 1;grid-column-end: 13;");
-            builder.AddContent(306, Body);
+            builder.OpenComponent<CascadingValue<MobileLayout>>(306);
+            builder.AddAttribute(3061, "Value", this);
+            builder.AddAttribute(3062, "ChildContent", Body);
+            builder.CloseComponent();
             builder.AddMarkupContent(307, "\n<div class=\"space-bottom\"></div>\n");
             builder.OpenElement(308, "div");
             builder.AddAttribute(309, "class", "bottom-computer");
