@@ -22,29 +22,17 @@ public class MapTests : AppTest
         Storage.Items[Models.localStorageKeys.userRegionData] = "{\"RegionId\":0,\"RegionName\":\"Toshkent\"}";
     }
 
-    OrderDetailsViewModal Stored(Func<OrderDetailsViewModal, bool> done)
+    OrderDetailsViewModal Confirmed()
     {
-        OrderDetailsViewModal details = null;
-        WaitForState(() => Storage.Items.TryGetValue(Models.localStorageKeys.orderDetails, out var json)
-            && done(details = JsonConvert.DeserializeObject<OrderDetailsViewModal>(JsonConvert.DeserializeObject<string>(json))), TimeSpan.FromSeconds(10));
-        return details;
-    }
-
-    void WaitForState(Func<bool> condition, TimeSpan timeout)
-    {
-        var end = DateTime.Now + timeout;
-        while (!condition())
-        {
-            Assert.True(DateTime.Now < end, "timed out");
-            Thread.Sleep(50);
-        }
+        WaitFor(() => Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails)?._isConfirmed == true);
+        return Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails);
     }
 
     IRenderedComponent<MobileLayout> OpenDesktopMap()
     {
         var cut = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
         cut.InvokeAsync(() => cut.Instance.ShowModal());
-        WaitForState(() => JSInterop.Invocations.Any(i => i.Identifier == "initYandex"), TimeSpan.FromSeconds(5));
+        WaitFor(() => JSInterop.Invocations.Any(i => i.Identifier == "initYandex"));
         return cut;
     }
 
@@ -55,7 +43,7 @@ public class MapTests : AppTest
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place, true));
         cut.Find("#confirmGeoLocationButton").Click();
 
-        var details = Stored(d => d._isConfirmed);
+        var details = Confirmed();
         Assert.Equal(0, details.orderType);
         Assert.Equal("Узбекистан, Ташкент, Bunyodkor 1", details.address);
         Assert.Equal("b-chilonzor", details.restaurantId);
@@ -71,7 +59,7 @@ public class MapTests : AppTest
         cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
         cut.FindAll("button").Single(b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location").Click();
 
-        var details = Stored(d => d._isConfirmed);
+        var details = Confirmed();
         Assert.Equal(200, details.orderType);
         Assert.Equal("b-registon", details.restaurantId);
         Assert.Equal(0, details.deliveryPrice);
@@ -85,7 +73,7 @@ public class MapTests : AppTest
         cut.WaitForElement(".middle-ordertype .card-shadow").Click();
         cut.InvokeAsync(() => cut.Instance.confirmDeliveryPoint());
 
-        var details = Stored(d => d._isConfirmed);
+        var details = Confirmed();
         Assert.Equal(0, details.orderType);
         Assert.Equal("Узбекистан, Ташкент, Bunyodkor 1", details.address);
         Assert.Equal(10000, details.deliveryPrice);
@@ -101,7 +89,7 @@ public class MapTests : AppTest
             input.Input("Entrance 12");
         cut.FindAll("#locationConfirmModal button").Last().Click();
 
-        var details = Stored(d => d._isConfirmed);
+        var details = Confirmed();
         Assert.Equal(0, details.orderType);
         Assert.Equal("Узбекистан, Ташкент, 41.28600, 69.20500", details.address);
         Assert.Equal(10000, details.deliveryPrice);
@@ -114,7 +102,7 @@ public class MapTests : AppTest
         cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
         cut.Find("#takeAwayConfirmModal button").Click();
 
-        var details = Stored(d => d._isConfirmed);
+        var details = Confirmed();
         Assert.Equal(200, details.orderType);
         Assert.Equal("b-registon", details.restaurantId);
     }
@@ -124,7 +112,7 @@ public class MapTests : AppTest
     {
         var cut = Render<Branches>();
         cut.WaitForElement(".white-button-branch").Click();
-        WaitForState(() => JSInterop.Invocations["initBranchesMap"].Count == 1, TimeSpan.FromSeconds(5));
+        WaitFor(() => JSInterop.Invocations["initBranchesMap"].Count == 1);
         Assert.Equal(6, ((IEnumerable<ResponseRestaurantsList>)JSInterop.Invocations["initBranchesMap"].Single().Arguments[0]).Count());
     }
 }

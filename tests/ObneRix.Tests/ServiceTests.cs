@@ -14,15 +14,6 @@ public class ServiceTests : AppTest
     ICostumerService Customers => Services.GetRequiredService<ICostumerService>();
     IHttpRequestsService Http => Services.GetRequiredService<IHttpRequestsService>();
 
-    /// <summary>Signs a new phone in the way the pages do: SMS, the code from the stand-in, then create.</summary>
-    async Task<string> SignIn(string phone, string name)
-    {
-        var sent = await Customers.SendSMS(new sendSMSModal { phone = phone, language = 3 });
-        Assert.False(sent.hasID);
-        await Customers.confirmSMS(new ConfirmSMS { phone = phone, confirmCode = Backend.Codes[phone], language = 3 });
-        return (await Customers.CreateCustomer(new CustomerCreateModal { phone1 = phone, firstName = name, regionId = 0, language = 3 })).customerId;
-    }
-
     [Fact]
     public async Task Regions_come_in_the_language_asked_for()
     {

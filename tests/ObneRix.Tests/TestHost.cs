@@ -69,4 +69,32 @@ public class AppTest : BunitContext
         Program.AddServices(Services, config);
         Services.AddSingleton<ILocalStorageService>(Storage);
     }
+
+    /// <summary>Stores a value the way the pages do: serialized with Newtonsoft, then kept as a string.</summary>
+    public void Store(string key, object value) => Storage.Items[key] = JsonSerializer.Serialize(Newtonsoft.Json.JsonConvert.SerializeObject(value));
+
+    public T Stored<T>(string key) => Storage.Items.TryGetValue(key, out var json)
+        ? Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json.StartsWith("\"") ? JsonSerializer.Deserialize<string>(json) : json) : default;
+
+    /// <summary>Waits for a condition that no render announces (a write to storage, a call to the script).</summary>
+    public static void WaitFor(Func<bool> condition, int seconds = 10)
+    {
+        var end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            Assert.True(DateTime.Now < end, "timed out");
+            Thread.Sleep(50);
+        }
+    }
+
+    /// <summary>Signs a new phone in through the services, the way the pages do, and stores the customer id.</summary>
+    public async Task<string> SignIn(string phone, string name)
+    {
+        var customers = Services.GetRequiredService<NorsaNex.Services.IService.ICostumerService>();
+        await customers.SendSMS(new Models.Costumer.sendSMSModal { phone = phone, language = 3 });
+        await customers.confirmSMS(new Models.Costumer.ConfirmSMS { phone = phone, confirmCode = Backend.Codes[phone], language = 3 });
+        var id = (await customers.CreateCustomer(new Models.Costumer.CustomerCreateModal { phone1 = phone, firstName = name, regionId = 0, language = 3 })).customerId;
+        Storage.Items[Models.localStorageKeys.customerID] = JsonSerializer.Serialize(new Models.Costumer.customerID { customerId = id });
+        return id;
+    }
 }
