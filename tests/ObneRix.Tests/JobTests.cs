@@ -128,7 +128,7 @@ public class JobTests : AppTest
         layout.WaitForAssertion(() => Assert.Equal("Toshkent", layout.Find(".regionIdetfierText").TextContent));
         layout.InvokeAsync(() => layout.Instance.RequestRegionChange(new Models.Regions.RegionsList { id = 1, name = "Samarqand" }));
 
-        Assert.Equal(1, Stored<savedUserRegionData>(localStorageKeys.userRegionData).RegionId);
+        WaitFor(() => Stored<savedUserRegionData>(localStorageKeys.userRegionData).RegionId == 1);
         Assert.False(Storage.Items.ContainsKey(localStorageKeys.orderDetails));
         Assert.False(Storage.Items.ContainsKey(localStorageKeys.CartItems));
     }
