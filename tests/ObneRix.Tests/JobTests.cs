@@ -5,6 +5,7 @@ using Models;
 using Models.Helper;
 using Models.MenuModels;
 using Models.Order;
+using NorsaNex.Services.IService;
 using NorsaNex.StateContainers;
 using ObneRix.Pages;
 using ObneRix.Shared;
@@ -45,8 +46,7 @@ public class JobTests : AppTest
         layout.FindAll(".modal-reg").First(m => m.TextContent.Contains("Is this your region?"))
             .QuerySelectorAll("button").First(b => b.TextContent.Trim() == "Yes").Click();
 
-        var region = Stored<savedUserRegionData>(localStorageKeys.userRegionData);
-        Assert.Equal(0, region.RegionId);
+        WaitFor(() => Stored<savedUserRegionData>(localStorageKeys.userRegionData)?.RegionId == 0);
     }
 
     [Fact]
@@ -152,5 +152,212 @@ public class JobTests : AppTest
         WaitFor(() => navigation.Uri.EndsWith("/auth"));
         Click(menu, "button", b => b.TextContent.Contains("Branches"));
         WaitFor(() => navigation.Uri.EndsWith("/branchesMobile"));
+    }
+
+    ICostumerService Customers => Services.GetRequiredService<ICostumerService>();
+
+    void Cart(params (string id, int quantity, double price)[] lines) =>
+        Store(localStorageKeys.CartItems, lines.Select(l => new OrderItemViewModel { productId = l.id, name = l.id, quantity = l.quantity, price = l.price }).ToList());
+
+    [Fact]
+    public void Cart_shows_its_lines_and_the_total_with_delivery_or_the_empty_cart()
+    {
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        Cart(("p-classic-wrap", 2, 26000));
+        var cart = Render<_Cart>();
+        cart.WaitForAssertion(() =>
+        {
+            Assert.Equal("2", cart.Find(".product-qty").TextContent);
+            Assert.Contains("62 000", cart.Find(".red-coninue").TextContent);
+        }, TimeSpan.FromSeconds(10));
+
+        Storage.Items.Remove(localStorageKeys.CartItems, out _);
+        var empty = Render<_Cart>();
+        empty.WaitForAssertion(() => Assert.Contains("Your cart is empty :(", empty.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Desktop_checkout_places_the_order_and_tells_its_number()
+    {
+        var id = await SignIn("998901120002", "Nodira");
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        Cart(("p-cola", 2, 9000));
+        var cart = Render<_Cart>();
+        WaitFor(() => cart.Instance.customerDetails != null && cart.Instance.menuModal?.products != null);
+        Click(cart, ".red-coninue");
+        Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+
+        WaitFor(() => Customers.GetOrderHistoryList(id, 3, 0, 5).Result.Count == 1);
+        var number = (await Customers.GetOrderHistoryList(id, 3, 0, 5)).Single().order.number;
+        cart.WaitForAssertion(() => Assert.Contains($"Your order {number} has been accepted.", cart.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Desktop_checkout_refuses_cash_over_the_limit_and_online_without_a_payer_phone()
+    {
+        var id = await SignIn("998901120003", "Otabek");
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        Cart(("p-beef-wrap", 10, 32000));
+        var cart = Render<_Cart>();
+        WaitFor(() => cart.Instance.customerDetails != null && cart.Instance.menuModal?.products != null);
+        Click(cart, ".red-coninue");
+        Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+        cart.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted. Please pay online or call +998 00 555 01 23.", cart.Markup));
+
+        cart.Find("input[type=radio][value='3']").Change("3");
+        cart.Find(".mask-input").Input("(90) 12");
+        Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+        Thread.Sleep(1000);
+        Assert.Empty(await Customers.GetOrderHistoryList(id, 3, 0, 5));
+    }
+
+    [Fact]
+    public async Task Mobile_confirm_places_the_order_and_opens_its_status_page()
+    {
+        var id = await SignIn("998901120004", "Sardor");
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        var state = Services.GetRequiredService<StateContainer>();
+        state.SetOrderProducts(new CreateOrder { order = new OrderData { orderItems = new() { new OrderDataItems { productId = "p-hamburger", quantity = 1, price = 24000 } } } });
+        state.SetTotalAmountToPay("34 000");
+        state.SetDeliverTotal(34000);
+        var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
+        WaitFor(() => confirm.Instance.customerDetails?.id != null);
+        Click(confirm, ".red-coninue");
+
+        WaitFor(() => Customers.GetOrderHistoryList(id, 3, 0, 5).Result.Count == 1);
+        var number = (await Customers.GetOrderHistoryList(id, 3, 0, 5)).Single().order.number;
+        Click(confirm, "span", e => e.TextContent == "×" && confirm.Markup.Contains($"Your order {number} has been accepted."));
+        WaitFor(() => Services.GetRequiredService<NavigationManager>().Uri.EndsWith($"/order-history/{number}"));
+    }
+
+    [Fact]
+    public void Mobile_confirm_refuses_cash_over_the_limit()
+    {
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        var state = Services.GetRequiredService<StateContainer>();
+        state.SetOrderProducts(new CreateOrder());
+        state.SetTotalAmountToPay("394 000");
+        state.SetDeliverTotal(394000);
+        var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
+        Click(confirm, ".red-coninue");
+        confirm.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted", confirm.Markup));
+    }
+
+    IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> SendCode(string name, string phone)
+    {
+        var auth = Render<ObneRix.Pages.MobileViewPages.AuthPage>();
+        auth.Find("input[placeholder='Name']").Input(name);
+        auth.Find(".mask-input").Input(phone);
+        Click(auth, "button", b => b.TextContent.Trim() == "Confirm");
+        return auth;
+    }
+
+    void EnterCode(IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> auth, Func<string, string> code, string phone)
+    {
+        auth.WaitForElement("#pinInput", TimeSpan.FromSeconds(10)).Input(code(Backend.Codes[phone]));
+        auth.Find("#pinInput").KeyUp();
+        Click(auth, "button", b => b.TextContent.Trim() == "Confirm");
+    }
+
+    [Fact]
+    public void Sign_in_by_sms_code_stores_the_new_customer()
+    {
+        var auth = SendCode("Malika", "(90) 111 22 33");
+        EnterCode(auth, sent => sent, "998901112233");
+        WaitFor(() => Stored<Models.Costumer.customerID>(localStorageKeys.customerID)?.customerId != null);
+    }
+
+    [Fact]
+    public void Sign_in_refuses_a_short_name_and_a_wrong_code()
+    {
+        SendCode("Al", "(90) 111 22 44");
+        Assert.False(Backend.Codes.ContainsKey("998901112244"));
+
+        var auth = SendCode("Alisher", "(90) 111 22 55");
+        EnterCode(auth, sent => sent == "0000" ? "1111" : "0000", "998901112255");
+        auth.WaitForAssertion(() => Assert.Contains("Kod noto'g'ri", auth.Markup), TimeSpan.FromSeconds(10));
+        Assert.False(Storage.Items.ContainsKey(localStorageKeys.customerID));
+    }
+
+    [Fact]
+    public async Task A_hearted_product_is_listed_in_favourites()
+    {
+        var id = await SignIn("998901120005", "Zarina");
+        Storage.Items[localStorageKeys.userRegionData] = "{\"RegionId\":0,\"RegionName\":\"Toshkent\"}";
+        var home = RenderHome();
+        Click(home, ".heart-icon");
+        var menu = Services.GetRequiredService<IMenuService>();
+        WaitFor(() => menu.GetRegionMenu(0, 1, id).Result.products.Any(p => p._isFavorite));
+        var favorites = Render<_Favorites>();
+        favorites.WaitForAssertion(() => Assert.Contains("KLASSIK LAVASH", favorites.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public void A_heart_while_logged_out_asks_to_sign_in_first()
+    {
+        var home = RenderHome();
+        Click(home, ".heart-icon");
+        home.WaitForAssertion(() => Assert.Contains("Your phone number", home.Markup));
+        Assert.Equal("p-classic-wrap", Services.GetRequiredService<StateContainer>().tempProductIdToAddFavList);
+    }
+
+    IRenderedComponent<_ProfileDetails> EditProfile(string name)
+    {
+        var details = Render<_ProfileDetails>();
+        Click(details, "button", b => b.TextContent.Trim() == "Edit data");
+        details.WaitForElement("#userNameInProfile").Input(name);
+        Click(details, "button", b => b.TextContent.Trim() == "Update");
+        return details;
+    }
+
+    [Fact]
+    public async Task Profile_edit_saves_the_new_name_and_refuses_a_short_one()
+    {
+        var id = await SignIn("998901120006", "Umid");
+        EditProfile("Umidjon");
+        WaitFor(() => Customers.getCustomerDetails(id, 3).Result.firstName == "Umidjon");
+
+        EditProfile("Um");
+        Thread.Sleep(1000);
+        Assert.Equal("Umidjon", (await Customers.getCustomerDetails(id, 3)).firstName);
+    }
+
+    [Fact]
+    public async Task Saved_addresses_list_the_addresses_of_orders_or_say_there_are_none()
+    {
+        var empty = Render<_Addresses>();
+        await SignIn("998901120007", "Lola");
+        var none = Render<_Addresses>();
+        none.WaitForAssertion(() => Assert.Contains("Sorry, you don't have any saved addresses yet.", none.Markup), TimeSpan.FromSeconds(10));
+
+        var id = Stored<Models.Costumer.customerID>(localStorageKeys.customerID).customerId;
+        await Customers.CreateOrder(new CreateOrder
+        {
+            address = "Узбекистан, Ташкент, Navoiy 5", latitude = "41,3", longitude = "69,2", language = 3,
+            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cola", quantity = 1 } } }
+        });
+        var addresses = Render<_Addresses>();
+        addresses.WaitForAssertion(() => Assert.Contains("Узбекистан, Ташкент, Navoiy 5", addresses.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Order_history_lists_orders_and_shows_one_with_its_items_and_sums()
+    {
+        var id = await SignIn("998901120008", "Bekzod");
+        var number = (await Customers.CreateOrder(new CreateOrder
+        {
+            address = "Узбекистан, Ташкент, Chorsu 3", latitude = "41,3", longitude = "69,2", language = 3,
+            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cheeseburger", quantity = 2 } } }
+        })).number;
+
+        var list = Render<_OrderHistory>();
+        list.WaitForAssertion(() => Assert.Contains(number.ToString(), list.Markup), TimeSpan.FromSeconds(10));
+
+        var details = Render<ObneRix.Pages.MobileViewPages.HistoryOfOrders>(p => p.Add(x => x.orderNumber, number.ToString()));
+        details.WaitForAssertion(() =>
+        {
+            Assert.Contains("Узбекистан, Ташкент, Chorsu 3", details.Markup);
+            Assert.Contains("64 000", details.Markup);
+        }, TimeSpan.FromSeconds(10));
     }
 }

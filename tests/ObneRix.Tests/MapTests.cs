@@ -111,7 +111,8 @@ public class MapTests : AppTest
     public void Branches_map_gets_every_branch()
     {
         var cut = Render<Branches>();
-        cut.WaitForElement(".white-button-branch").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Yunusobod", cut.Markup), TimeSpan.FromSeconds(10));
+        cut.Find(".white-button-branch").Click();
         WaitFor(() => JSInterop.Invocations["initBranchesMap"].Count == 1);
         Assert.Equal(6, ((IEnumerable<ResponseRestaurantsList>)JSInterop.Invocations["initBranchesMap"].Single().Arguments[0]).Count());
     }
