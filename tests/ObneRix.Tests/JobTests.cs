@@ -271,7 +271,10 @@ public class JobTests : AppTest
     public void Sign_in_refuses_a_short_name_and_a_wrong_code()
     {
         SendCode("Al", "(90) 111 22 44");
+        SendCode("Alisher", "(90) 111 2");
+        Thread.Sleep(500);
         Assert.False(Backend.Codes.ContainsKey("998901112244"));
+        Assert.False(Backend.Codes.Keys.Any(k => k.StartsWith("998901112") && k.Length < 12));
 
         var auth = SendCode("Alisher", "(90) 111 22 55");
         EnterCode(auth, sent => sent == "0000" ? "1111" : "0000", "998901112255");

@@ -51,6 +51,17 @@ public class MapTests : AppTest
     }
 
     [Fact]
+    public void Desktop_delivery_address_in_another_region_offers_to_change_region()
+    {
+        var cut = OpenDesktopMap();
+        cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place.Replace("Ташкент", "Самарканд").Replace("41.2860", "39.6550").Replace("69.2050", "66.9757"), true));
+        cut.Find("#confirmGeoLocationButton").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("This address is in Samarqand, but your region is Toshkent", cut.Markup), TimeSpan.FromSeconds(10));
+        Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
+    }
+
+    [Fact]
     public void Desktop_pickup_branch_picked_on_the_map_is_confirmed()
     {
         var cut = OpenDesktopMap();
@@ -93,6 +104,21 @@ public class MapTests : AppTest
         Assert.Equal(0, details.orderType);
         Assert.Equal("Узбекистан, Ташкент, 41.28600, 69.20500", details.address);
         Assert.Equal(10000, details.deliveryPrice);
+    }
+
+    [Fact]
+    public void Mobile_map_address_needs_every_detail_and_a_comment_of_five_characters()
+    {
+        var cut = Render<_mapInMobile>();
+        cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
+        var inputs = cut.FindAll("#locationConfirmModal input").Where(i => i.GetAttribute("disabled") == null).ToList();
+        foreach (var input in inputs.Take(inputs.Count - 1))
+            input.Input("12");
+        inputs.Last().Input("Ring");
+        cut.FindAll("#locationConfirmModal button").Last().Click();
+
+        Thread.Sleep(1000);
+        Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
     }
 
     [Fact]
