@@ -176,16 +176,23 @@ public class JobTests : AppTest
         empty.WaitForAssertion(() => Assert.Contains("Your cart is empty :(", empty.Markup), TimeSpan.FromSeconds(10));
     }
 
-    [Fact]
-    public async Task Desktop_checkout_places_the_order_and_tells_its_number()
+    /// <summary>The cart of a signed-in customer with a confirmed address: Checkout, then Confirm in its modal.</summary>
+    IRenderedComponent<_Cart> Checkout(params (string id, int quantity, double price)[] lines)
     {
-        var id = await SignIn("998901120002", "Nodira");
         Store(localStorageKeys.orderDetails, Chilonzor);
-        Cart(("p-cola", 2, 9000));
+        Cart(lines);
         var cart = Render<_Cart>();
         WaitFor(() => cart.Instance.customerDetails != null && cart.Instance.menuModal?.products != null);
         Click(cart, ".red-coninue");
         Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+        return cart;
+    }
+
+    [Fact]
+    public async Task Desktop_checkout_places_the_order_and_tells_its_number()
+    {
+        var id = await SignIn("998901120002", "Nodira");
+        var cart = Checkout(("p-cola", 2, 9000));
 
         WaitFor(() => Customers.GetOrderHistoryList(id, 3, 0, 5).Result.Count == 1);
         var number = (await Customers.GetOrderHistoryList(id, 3, 0, 5)).Single().order.number;
@@ -196,12 +203,7 @@ public class JobTests : AppTest
     public async Task Desktop_checkout_refuses_cash_over_the_limit_and_online_without_a_payer_phone()
     {
         var id = await SignIn("998901120003", "Otabek");
-        Store(localStorageKeys.orderDetails, Chilonzor);
-        Cart(("p-beef-wrap", 10, 32000));
-        var cart = Render<_Cart>();
-        WaitFor(() => cart.Instance.customerDetails != null && cart.Instance.menuModal?.products != null);
-        Click(cart, ".red-coninue");
-        Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+        var cart = Checkout(("p-beef-wrap", 10, 32000));
         cart.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted. Please pay online or call +998 00 555 01 23.", cart.Markup));
 
         cart.Find("input[type=radio][value='3']").Change("3");
@@ -211,18 +213,25 @@ public class JobTests : AppTest
         Assert.Empty(await Customers.GetOrderHistoryList(id, 3, 0, 5));
     }
 
+    /// <summary>/confirmOrder as the cart hands it on (hamburgers and the total to pay), then its Confirm.</summary>
+    IRenderedComponent<ObneRix.Pages.MobileViewPages.ConfirmOrder> ConfirmOnMobile(int hamburgers, double total)
+    {
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        var state = Services.GetRequiredService<StateContainer>();
+        state.SetOrderProducts(new CreateOrder { order = new OrderData { orderItems = new() { new OrderDataItems { productId = "p-hamburger", quantity = hamburgers, price = 24000 } } } });
+        state.SetTotalAmountToPay(total.ToString());
+        state.SetDeliverTotal(total);
+        var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
+        if (Storage.Items.ContainsKey(localStorageKeys.customerID)) WaitFor(() => confirm.Instance.customerDetails?.id != null);
+        Click(confirm, ".red-coninue");
+        return confirm;
+    }
+
     [Fact]
     public async Task Mobile_confirm_places_the_order_and_opens_its_status_page()
     {
         var id = await SignIn("998901120004", "Sardor");
-        Store(localStorageKeys.orderDetails, Chilonzor);
-        var state = Services.GetRequiredService<StateContainer>();
-        state.SetOrderProducts(new CreateOrder { order = new OrderData { orderItems = new() { new OrderDataItems { productId = "p-hamburger", quantity = 1, price = 24000 } } } });
-        state.SetTotalAmountToPay("34 000");
-        state.SetDeliverTotal(34000);
-        var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
-        WaitFor(() => confirm.Instance.customerDetails?.id != null);
-        Click(confirm, ".red-coninue");
+        var confirm = ConfirmOnMobile(1, 34000);
 
         WaitFor(() => Customers.GetOrderHistoryList(id, 3, 0, 5).Result.Count == 1);
         var number = (await Customers.GetOrderHistoryList(id, 3, 0, 5)).Single().order.number;
@@ -233,13 +242,7 @@ public class JobTests : AppTest
     [Fact]
     public void Mobile_confirm_refuses_cash_over_the_limit()
     {
-        Store(localStorageKeys.orderDetails, Chilonzor);
-        var state = Services.GetRequiredService<StateContainer>();
-        state.SetOrderProducts(new CreateOrder());
-        state.SetTotalAmountToPay("394 000");
-        state.SetDeliverTotal(394000);
-        var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
-        Click(confirm, ".red-coninue");
+        var confirm = ConfirmOnMobile(16, 394000);
         confirm.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted", confirm.Markup));
     }
 

@@ -90,15 +90,22 @@ public class MapTests : AppTest
         Assert.Equal(10000, details.deliveryPrice);
     }
 
-    [Fact]
-    public void Mobile_map_address_is_confirmed_after_the_details_are_filled()
+    /// <summary>/mobileMap: the point the script hands on, then entrance, floor and apartment, the comment, and Confirm.</summary>
+    void ConfirmOnMobileMap(string details, string comment)
     {
         var cut = Render<_mapInMobile>();
         cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
-        var inputs = cut.FindAll("#locationConfirmModal input");
-        foreach (var input in inputs.Where(i => i.GetAttribute("disabled") == null))
-            input.Input("Entrance 12");
+        var inputs = cut.FindAll("#locationConfirmModal input").Where(i => i.GetAttribute("disabled") == null).ToList();
+        foreach (var input in inputs.Take(inputs.Count - 1))
+            input.Input(details);
+        inputs.Last().Input(comment);
         cut.FindAll("#locationConfirmModal button").Last().Click();
+    }
+
+    [Fact]
+    public void Mobile_map_address_is_confirmed_after_the_details_are_filled()
+    {
+        ConfirmOnMobileMap("12", "Ring the bell");
 
         var details = Confirmed();
         Assert.Equal(0, details.orderType);
@@ -109,13 +116,7 @@ public class MapTests : AppTest
     [Fact]
     public void Mobile_map_address_needs_every_detail_and_a_comment_of_five_characters()
     {
-        var cut = Render<_mapInMobile>();
-        cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
-        var inputs = cut.FindAll("#locationConfirmModal input").Where(i => i.GetAttribute("disabled") == null).ToList();
-        foreach (var input in inputs.Take(inputs.Count - 1))
-            input.Input("12");
-        inputs.Last().Input("Ring");
-        cut.FindAll("#locationConfirmModal button").Last().Click();
+        ConfirmOnMobileMap("12", "Ring");
 
         Thread.Sleep(1000);
         Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
