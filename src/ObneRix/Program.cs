@@ -21,10 +21,7 @@ builder.RootComponents.Add<HeadOutlet>("head::after");
 Program.AddServices(builder.Services, builder.Configuration);
 
 var host = builder.Build();
-var storedCulture = await host.Services.GetRequiredService<ILocalStorageService>().GetItemAsync<string>(localStorageKeys.culture);
-var culture = new CultureInfo(Program.Cultures.FirstOrDefault(x => x.id == JsonConvert.DeserializeObject<CultureModel>(storedCulture ?? "{}")?.id)?.name ?? "uz-UZ");
-CultureInfo.DefaultThreadCurrentCulture = culture;
-CultureInfo.DefaultThreadCurrentUICulture = culture;
+await Program.UseStoredCulture(host.Services);
 await host.RunAsync();
 
 public partial class Program
@@ -35,6 +32,17 @@ public partial class Program
         new CultureModel { id = 2, name = "ru-RU", displayName = "Русский", imgPath = "/assets/images/russian.svg" },
         new CultureModel { id = 3, name = "en-US", displayName = "English", imgPath = "/assets/images/english.svg" },
     };
+
+    /// <summary>The stored culture (Uzbek if none) for the texts and for the API's language.</summary>
+    public static async Task UseStoredCulture(IServiceProvider services)
+    {
+        var storedCulture = await services.GetRequiredService<ILocalStorageService>().GetItemAsync<string>(localStorageKeys.culture);
+        var cultureModel = Cultures.FirstOrDefault(x => x.id == JsonConvert.DeserializeObject<CultureModel>(storedCulture ?? "{}")?.id) ?? Cultures[0];
+        var culture = new CultureInfo(cultureModel.name);
+        CultureInfo.DefaultThreadCurrentCulture = culture;
+        CultureInfo.DefaultThreadCurrentUICulture = culture;
+        services.GetRequiredService<IHttpRequestsService>().ChangeLanguage(cultureModel.id);
+    }
 
     public static void AddServices(IServiceCollection services, IConfiguration configuration)
     {

@@ -47,6 +47,7 @@ public class JobTests : AppTest
             .QuerySelectorAll("button").First(b => b.TextContent.Trim() == "Yes").Click();
 
         WaitFor(() => Stored<savedUserRegionData>(localStorageKeys.userRegionData)?.RegionId == 0);
+        Assert.Equal("uz-UZ", Stored<Models.StaticModels.CultureModel>(localStorageKeys.culture).name);
     }
 
     [Fact]
@@ -93,6 +94,19 @@ public class JobTests : AppTest
         WaitFor(() => JSInterop.Invocations["openMapCloseable"].Count == 1);
         Assert.Equal("p-classic-wrap", Stored<OrderItemViewModel>(localStorageKeys.tempCartItem).productId);
         Assert.False(Storage.Items.ContainsKey(localStorageKeys.CartItems));
+    }
+
+    [Fact]
+    public void Add_on_product_details_with_no_location_puts_the_item_in_the_cart_once_the_location_is_confirmed()
+    {
+        Services.GetRequiredService<StateContainer>().SetProductDetails(new Product { id = "p-cola", name = "Cola", price = 9000 });
+        var details = Render<_productDetails>();
+        Click(details, ".red-button");
+        WaitFor(() => JSInterop.Invocations["openMapCloseable"].Count == 1);
+
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        RenderHome();
+        WaitFor(() => Stored<List<OrderItemViewModel>>(localStorageKeys.CartItems)?.SingleOrDefault()?.productId == "p-cola");
     }
 
     [Fact]
@@ -160,13 +174,16 @@ public class JobTests : AppTest
         Store(localStorageKeys.CartItems, lines.Select(l => new OrderItemViewModel { productId = l.id, name = l.id, quantity = l.quantity, price = l.price }).ToList());
 
     [Fact]
-    public void Cart_shows_its_lines_and_the_total_with_delivery_or_the_empty_cart()
+    public async Task Cart_shows_its_lines_in_the_stored_language_and_the_total_with_delivery_or_the_empty_cart()
     {
+        Store(localStorageKeys.culture, Program.Cultures[2]);
+        await Program.UseStoredCulture(Services);
         Store(localStorageKeys.orderDetails, Chilonzor);
         Cart(("p-classic-wrap", 2, 26000));
         var cart = Render<_Cart>();
         cart.WaitForAssertion(() =>
         {
+            Assert.Contains("CLASSIC WRAP", cart.Markup);
             Assert.Equal("2", cart.Find(".product-qty").TextContent);
             Assert.Contains("62 000", cart.Find(".red-coninue").TextContent);
         }, TimeSpan.FromSeconds(10));
@@ -307,25 +324,26 @@ public class JobTests : AppTest
         Assert.Equal("p-classic-wrap", Services.GetRequiredService<StateContainer>().tempProductIdToAddFavList);
     }
 
-    IRenderedComponent<_ProfileDetails> EditProfile(string name)
+    static void EditProfile(IRenderedComponent<_ProfileDetails> details, string name)
     {
-        var details = Render<_ProfileDetails>();
-        Click(details, "button", b => b.TextContent.Trim() == "Edit data");
         details.WaitForElement("#userNameInProfile").Input(name);
         Click(details, "button", b => b.TextContent.Trim() == "Update");
-        return details;
     }
 
     [Fact]
-    public async Task Profile_edit_saves_the_new_name_and_refuses_a_short_one()
+    public async Task Profile_edit_refuses_a_short_name_then_saves_the_corrected_one_with_the_old_phone()
     {
         var id = await SignIn("998901120006", "Umid");
-        EditProfile("Umidjon");
-        WaitFor(() => Customers.getCustomerDetails(id, 3).Result.firstName == "Umidjon");
-
-        EditProfile("Um");
+        var details = Render<_ProfileDetails>();
+        Click(details, "button", b => b.TextContent.Trim() == "Edit data");
+        EditProfile(details, "Um");
         Thread.Sleep(1000);
-        Assert.Equal("Umidjon", (await Customers.getCustomerDetails(id, 3)).firstName);
+        Assert.Equal("Umid", (await Customers.getCustomerDetails(id, 3)).firstName);
+
+        EditProfile(details, "Umidjon");
+        WaitFor(() => Customers.getCustomerDetails(id, 3).Result.firstName == "Umidjon");
+        Assert.Equal("998901120006", (await Customers.getCustomerDetails(id, 3)).phone1);
+        Assert.DoesNotContain(Backend.Codes.Keys, k => k.StartsWith("998998"));
     }
 
     [Fact]

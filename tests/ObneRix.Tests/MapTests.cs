@@ -32,22 +32,24 @@ public class MapTests : AppTest
     {
         var cut = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
         cut.InvokeAsync(() => cut.Instance.ShowModal());
-        WaitFor(() => JSInterop.Invocations.Any(i => i.Identifier == "initYandex"));
+        WaitFor(() => JSInterop.Invocations["initYandex"].Count > 0);
         return cut;
     }
 
     [Fact]
-    public void Desktop_delivery_address_picked_on_the_map_is_confirmed()
+    public void Desktop_delivery_address_picked_on_the_map_is_confirmed_after_a_pickup()
     {
+        Store(Models.localStorageKeys.orderDetails, new OrderDetailsViewModal { _isConfirmed = true, orderType = 200, restaurantId = "b-chilonzor", regionId = 0 });
         var cut = OpenDesktopMap();
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place, true));
         cut.Find("#confirmGeoLocationButton").Click();
 
-        var details = Confirmed();
-        Assert.Equal(0, details.orderType);
+        WaitFor(() => Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails).orderType == 0);
+        var details = Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails);
         Assert.Equal("Узбекистан, Ташкент, Bunyodkor 1", details.address);
         Assert.Equal("b-chilonzor", details.restaurantId);
         Assert.Equal(10000, details.deliveryPrice);
+        Assert.Equal(45, details.deliveryDuration);
     }
 
     [Fact]

@@ -276,6 +276,7 @@ namespace ObneRix.Shared
             else
             {
                 await jSRuntime.InvokeVoidAsync("openMapCloseable");
+                await localStorageService.SetItemAsStringAsync(localStorageKeys.tempCartItem, JsonConvert.SerializeObject(duplicateOrder));
                 stateContainer?.SetTempCartItem(duplicateOrder);
             }
         }

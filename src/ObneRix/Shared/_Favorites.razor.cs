@@ -728,6 +728,7 @@ namespace ObneRix.Shared
                 // Calls the page-level "openMapCloseable" JS function with false. The cart itself
                 // is left unchanged in this branch.
                 await jSRuntime.InvokeVoidAsync("openMapCloseable", false);
+                await localStorageService.SetItemAsStringAsync(localStorageKeys.tempCartItem, JsonConvert.SerializeObject(duplicateOrderr));
                 stateContainer?.SetTempCartItem(duplicateOrderr);
             }
             else

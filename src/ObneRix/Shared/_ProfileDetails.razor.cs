@@ -302,9 +302,9 @@ namespace ObneRix.Shared
                 var customerOldPhone = customerUpdateModal?.phone1;
                 try
                 {
-                    customerUpdateModal.phone1 = "998" + customerUpdateModal.phone1;
                     if (customerUpdateModal?.firstName != null && phoneNumber != null && costumerService != null && _nameConfirmAble && _phoneConfirmAble)
                     {
+                        customerUpdateModal.phone1 = "998" + customerUpdateModal.phone1;
                         if (customerID?.customerId != null)
                         {
 

@@ -319,7 +319,7 @@ namespace ObneRix.Shared.ComonPages
                 {
                    // Fallback name per culture: uz-UZ and en-US each get their own spelling, and
                    // any other culture, including a null name, keeps the Cyrillic default.
-                   tashkentName = userLang.name == "uz-UZ" ? "Toshkent" : userLang.name == "en-US" ? "Tashknet" : "Ташкент";
+                   tashkentName = userLang.name == "uz-UZ" ? "Toshkent" : userLang.name == "en-US" ? "Tashkent" : "Ташкент";
                 }
                 regionData.RegionName = regionData.RegionName ?? tashkentName;
                 regionData.RegionId = regionData.RegionId ?? 0;

@@ -592,6 +592,7 @@ namespace ObneRix.Shared.Layouts
             builder.OpenComponent<CascadingValue<MobileLayout>>(306);
             builder.AddAttribute(3061, "Value", this);
             builder.AddAttribute(3062, "ChildContent", Body);
+            builder.AddAttribute(3063, "IsFixed", true);
             builder.CloseComponent();
             builder.AddMarkupContent(307, "\n<div class=\"space-bottom\"></div>\n");
             builder.OpenElement(308, "div");
@@ -1132,7 +1133,7 @@ namespace ObneRix.Shared.Layouts
                         else
                         {
                             string culture = "uz-UZ";
-                            string serlizeCulture = JsonConvert.SerializeObject(cultureModelDisplay?.Where(x => x?.name == culture)?.FirstOrDefault());
+                            string serlizeCulture = JsonConvert.SerializeObject(cultureModel?.Where(x => x?.name == culture)?.FirstOrDefault());
                             localStorageService?.SetItemAsync<string>(localStorageKeys.culture, serlizeCulture);
                             selectedCulture = culture;
                         }
@@ -1554,6 +1555,7 @@ namespace ObneRix.Shared.Layouts
         {
             try
             {
+                orderDetailsViewModal.orderType = 0;
                 Models.Costumer.customerID customerID = new Models.Costumer.customerID();
                 if (deliveryPointAddress != null && menuService != null)
                 {
