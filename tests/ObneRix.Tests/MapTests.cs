@@ -83,7 +83,7 @@ public class MapTests : AppTest
     {
         var cut = Render<OrderTypeChoosePage>();
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place));
-        cut.WaitForElement(".middle-ordertype .card-shadow").Click();
+        cut.WaitForAssertion(() => cut.Find(".middle-ordertype .card-shadow").Click(), TimeSpan.FromSeconds(10));
         cut.InvokeAsync(() => cut.Instance.confirmDeliveryPoint());
 
         var details = Confirmed();

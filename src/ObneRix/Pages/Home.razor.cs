@@ -789,6 +789,7 @@ namespace ObneRix.Pages
             }
             else
             {
+                _NoProductFoundInSearch = false;
                 if (orderDetailsViewModal?._isConfirmed == false || orderDetailsViewModal == null)
                 {
                     products = baseRegionMenuModel?.products;

@@ -34,7 +34,7 @@
     // A press on a search result or on Confirm keeps the focus in the search box: a blur would fire its change event,
     // whose new search empties the list and the selection before the click lands.
     document.addEventListener("mousedown", e => {
-        if (e.target.closest && e.target.closest(".cover-map-items-street-and-branches, #confirmGeoLocationButton, .middle-ordertype")) e.preventDefault();
+        if (e.target.closest && e.target.closest(".cover-map-items-street-and-branches, #confirmGeoLocationButton, .middle-ordertype, .bottom-ordertype")) e.preventDefault();
     }, true);
 
     function regionCentre(region) {
