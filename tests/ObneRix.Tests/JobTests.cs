@@ -34,17 +34,13 @@ public class JobTests : AppTest
         return home;
     }
 
-    /// <summary>Clicks once the page has settled: its async handlers may re-render it between finding and clicking.</summary>
-    static void Click<T>(IRenderedComponent<T> cut, string selector, Func<AngleSharp.Dom.IElement, bool> which = null) where T : IComponent =>
-        cut.WaitForAssertion(() => cut.FindAll(selector).First(which ?? (_ => true)).Click(), TimeSpan.FromSeconds(10));
-
     [Fact]
     public void First_visit_asks_for_the_region_and_Yes_stores_it()
     {
         var layout = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
         layout.WaitForAssertion(() => Assert.Contains("Is this your region?", layout.Markup), TimeSpan.FromSeconds(10));
-        layout.FindAll(".modal-reg").First(m => m.TextContent.Contains("Is this your region?"))
-            .QuerySelectorAll("button").First(b => b.TextContent.Trim() == "Yes").Click();
+        layout.WaitForAssertion(() => layout.FindAll(".modal-reg").First(m => m.TextContent.Contains("Is this your region?"))
+            .QuerySelectorAll("button").First(b => b.TextContent.Trim() == "Yes").Click(), TimeSpan.FromSeconds(10));
 
         WaitFor(() => Stored<savedUserRegionData>(localStorageKeys.userRegionData)?.RegionId == 0);
         Assert.Equal("uz-UZ", Stored<Models.StaticModels.CultureModel>(localStorageKeys.culture).name);
@@ -223,8 +219,8 @@ public class JobTests : AppTest
         var cart = Checkout(("p-beef-wrap", 10, 32000));
         cart.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted. Please pay online or call +998 00 555 01 23.", cart.Markup));
 
-        cart.Find("input[type=radio][value='3']").Change("3");
-        cart.Find(".mask-input").Input("(90) 12");
+        cart.WaitForAssertion(() => cart.Find("input[type=radio][value='3']").Change("3"), TimeSpan.FromSeconds(10));
+        cart.WaitForAssertion(() => cart.Find(".mask-input").Input("(90) 12"), TimeSpan.FromSeconds(10));
         Click(cart, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
         Thread.Sleep(1000);
         Assert.Empty(await Customers.GetOrderHistoryList(id, 3, 0, 5));
@@ -266,16 +262,16 @@ public class JobTests : AppTest
     IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> SendCode(string name, string phone)
     {
         var auth = Render<ObneRix.Pages.MobileViewPages.AuthPage>();
-        auth.Find("input[placeholder='Name']").Input(name);
-        auth.Find(".mask-input").Input(phone);
+        auth.WaitForAssertion(() => auth.Find("input[placeholder='Name']").Input(name), TimeSpan.FromSeconds(10));
+        auth.WaitForAssertion(() => auth.Find(".mask-input").Input(phone), TimeSpan.FromSeconds(10));
         Click(auth, "button", b => b.TextContent.Trim() == "Confirm");
         return auth;
     }
 
     void EnterCode(IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> auth, Func<string, string> code, string phone)
     {
-        auth.WaitForElement("#pinInput", TimeSpan.FromSeconds(10)).Input(code(Backend.Codes[phone]));
-        auth.Find("#pinInput").KeyUp();
+        auth.WaitForAssertion(() => auth.Find("#pinInput").Input(code(Backend.Codes[phone])), TimeSpan.FromSeconds(10));
+        auth.WaitForAssertion(() => auth.Find("#pinInput").KeyUp(), TimeSpan.FromSeconds(10));
         Click(auth, "button", b => b.TextContent.Trim() == "Confirm");
     }
 
@@ -326,7 +322,7 @@ public class JobTests : AppTest
 
     static void EditProfile(IRenderedComponent<_ProfileDetails> details, string name)
     {
-        details.WaitForElement("#userNameInProfile").Input(name);
+        details.WaitForAssertion(() => details.Find("#userNameInProfile").Input(name), TimeSpan.FromSeconds(10));
         Click(details, "button", b => b.TextContent.Trim() == "Update");
     }
 

@@ -42,7 +42,7 @@ public class MapTests : AppTest
         Store(Models.localStorageKeys.orderDetails, new OrderDetailsViewModal { _isConfirmed = true, orderType = 200, restaurantId = "b-chilonzor", regionId = 0 });
         var cut = OpenDesktopMap();
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place, true));
-        cut.Find("#confirmGeoLocationButton").Click();
+        Click(cut, "#confirmGeoLocationButton");
 
         WaitFor(() => Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails).orderType == 0);
         var details = Stored<OrderDetailsViewModal>(Models.localStorageKeys.orderDetails);
@@ -57,7 +57,7 @@ public class MapTests : AppTest
     {
         var cut = OpenDesktopMap();
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place.Replace("Ташкент", "Самарканд").Replace("41.2860", "39.6550").Replace("69.2050", "66.9757"), true));
-        cut.Find("#confirmGeoLocationButton").Click();
+        Click(cut, "#confirmGeoLocationButton");
 
         cut.WaitForAssertion(() => Assert.Contains("This address is in Samarqand, but your region is Toshkent", cut.Markup), TimeSpan.FromSeconds(10));
         Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
@@ -67,10 +67,10 @@ public class MapTests : AppTest
     public void Desktop_pickup_branch_picked_on_the_map_is_confirmed()
     {
         var cut = OpenDesktopMap();
-        cut.FindAll(".language-div .button")[1].Click();
+        cut.WaitForAssertion(() => cut.FindAll(".language-div .button")[1].Click(), TimeSpan.FromSeconds(10));
         cut.WaitForState(() => cut.Instance.restaurantsList != null);
         cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
-        cut.FindAll("button").Single(b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location").Click();
+        Click(cut, "button", b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location");
 
         var details = Confirmed();
         Assert.Equal(200, details.orderType);
@@ -83,7 +83,7 @@ public class MapTests : AppTest
     {
         var cut = Render<OrderTypeChoosePage>();
         cut.InvokeAsync(() => cut.Instance.SearchPlacesCallback(Place));
-        cut.WaitForAssertion(() => cut.Find(".middle-ordertype .card-shadow").Click(), TimeSpan.FromSeconds(10));
+        Click(cut, ".middle-ordertype .card-shadow");
         cut.InvokeAsync(() => cut.Instance.confirmDeliveryPoint());
 
         var details = Confirmed();
@@ -97,11 +97,11 @@ public class MapTests : AppTest
     {
         var cut = Render<_mapInMobile>();
         cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
-        var inputs = cut.FindAll("#locationConfirmModal input").Where(i => i.GetAttribute("disabled") == null).ToList();
-        foreach (var input in inputs.Take(inputs.Count - 1))
-            input.Input(details);
-        inputs.Last().Input(comment);
-        cut.FindAll("#locationConfirmModal button").Last().Click();
+        const string inputs = "#locationConfirmModal input:not([disabled])";
+        var count = cut.FindAll(inputs).Count;
+        for (var i = 0; i < count; i++)
+            cut.WaitForAssertion(() => cut.FindAll(inputs)[i].Input(i < count - 1 ? details : comment), TimeSpan.FromSeconds(10));
+        cut.WaitForAssertion(() => cut.FindAll("#locationConfirmModal button").Last().Click(), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -129,7 +129,7 @@ public class MapTests : AppTest
     {
         var cut = Render<_mapInMobileRestourants>();
         cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
-        cut.Find("#takeAwayConfirmModal button").Click();
+        Click(cut, "#takeAwayConfirmModal button");
 
         var details = Confirmed();
         Assert.Equal(200, details.orderType);
@@ -141,7 +141,7 @@ public class MapTests : AppTest
     {
         var cut = Render<Branches>();
         cut.WaitForAssertion(() => Assert.Contains("Yunusobod", cut.Markup), TimeSpan.FromSeconds(10));
-        cut.Find(".white-button-branch").Click();
+        Click(cut, ".white-button-branch");
         WaitFor(() => JSInterop.Invocations["initBranchesMap"].Count == 1);
         Assert.Equal(6, ((IEnumerable<ResponseRestaurantsList>)JSInterop.Invocations["initBranchesMap"].Single().Arguments[0]).Count());
     }

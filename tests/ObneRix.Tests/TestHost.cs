@@ -87,6 +87,10 @@ public class AppTest : BunitContext
         }
     }
 
+    /// <summary>Clicks once the page has settled: its async handlers may re-render it between finding and clicking.</summary>
+    public static void Click<T>(IRenderedComponent<T> cut, string selector, Func<AngleSharp.Dom.IElement, bool> which = null) where T : Microsoft.AspNetCore.Components.IComponent =>
+        cut.WaitForAssertion(() => cut.FindAll(selector).First(which ?? (_ => true)).Click(), TimeSpan.FromSeconds(10));
+
     /// <summary>Signs a new phone in through the services, the way the pages do, and stores the customer id.</summary>
     public async Task<string> SignIn(string phone, string name)
     {
