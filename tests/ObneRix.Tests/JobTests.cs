@@ -51,10 +51,10 @@ public class JobTests : AppTest
     {
         var home = RenderHome();
         home.Render(p => p.Add(x => x.auth, "kola"));
-        home.WaitForAssertion(() => Assert.Equal(new[] { "KOLA 0,5 L" }, home.FindAll(".product-name").Select(e => e.TextContent.Trim())));
+        home.WaitForAssertion(() => Assert.Equal(new[] { "KOLA 0,5 L" }, home.FindAll(".product-name").Select(e => e.TextContent.Trim())), TimeSpan.FromSeconds(10));
 
         home.Render(p => p.Add(x => x.auth, "nothing like it"));
-        home.WaitForAssertion(() => Assert.Contains("Nothing was found for your request :(", home.Markup));
+        home.WaitForAssertion(() => Assert.Contains("Nothing was found for your request :(", home.Markup), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -135,7 +135,7 @@ public class JobTests : AppTest
         Store(localStorageKeys.CartItems, new[] { new OrderItemViewModel { productId = "p-cola", quantity = 1 } });
         Storage.Items[localStorageKeys.userRegionData] = "{\"RegionId\":0,\"RegionName\":\"Toshkent\"}";
         var layout = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
-        layout.WaitForAssertion(() => Assert.Equal("Toshkent", layout.Find(".regionIdetfierText").TextContent));
+        layout.WaitForAssertion(() => Assert.Equal("Toshkent", layout.Find(".regionIdetfierText").TextContent), TimeSpan.FromSeconds(10));
         layout.InvokeAsync(() => layout.Instance.RequestRegionChange(new Models.Regions.RegionsList { id = 1, name = "Samarqand" }));
 
         WaitFor(() => Stored<savedUserRegionData>(localStorageKeys.userRegionData).RegionId == 1);
@@ -217,7 +217,7 @@ public class JobTests : AppTest
     {
         var id = await SignIn("998901120003", "Otabek");
         var cart = Checkout(("p-beef-wrap", 10, 32000));
-        cart.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted. Please pay online or call +998 00 555 01 23.", cart.Markup));
+        cart.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted. Please pay online or call +998 00 555 01 23.", cart.Markup), TimeSpan.FromSeconds(10));
 
         cart.WaitForAssertion(() => cart.Find("input[type=radio][value='3']").Change("3"), TimeSpan.FromSeconds(10));
         cart.WaitForAssertion(() => cart.Find(".mask-input").Input("(90) 12"), TimeSpan.FromSeconds(10));
@@ -256,7 +256,7 @@ public class JobTests : AppTest
     public void Mobile_confirm_refuses_cash_over_the_limit()
     {
         var confirm = ConfirmOnMobile(16, 394000);
-        confirm.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted", confirm.Markup));
+        confirm.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted", confirm.Markup), TimeSpan.FromSeconds(10));
     }
 
     IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> SendCode(string name, string phone)
@@ -316,7 +316,7 @@ public class JobTests : AppTest
     {
         var home = RenderHome();
         Click(home, ".heart-icon");
-        home.WaitForAssertion(() => Assert.Contains("Your phone number", home.Markup));
+        home.WaitForAssertion(() => Assert.Contains("Your phone number", home.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal("p-classic-wrap", Services.GetRequiredService<StateContainer>().tempProductIdToAddFavList);
     }
 

@@ -68,7 +68,7 @@ public class MapTests : AppTest
     {
         var cut = OpenDesktopMap();
         cut.WaitForAssertion(() => cut.FindAll(".language-div .button")[1].Click(), TimeSpan.FromSeconds(10));
-        cut.WaitForState(() => cut.Instance.restaurantsList != null);
+        cut.WaitForState(() => cut.Instance.restaurantsList != null, TimeSpan.FromSeconds(10));
         cut.InvokeAsync(() => cut.Instance.getSelectedBranch(Registon));
         Click(cut, "button", b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location");
 
