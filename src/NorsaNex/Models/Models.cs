@@ -3,6 +3,13 @@ namespace Models
     public class Error
     {
         public string error { get; set; }
+
+        /// <summary>The back end's {"error": …} body; any other message, such as a network failure's, becomes the error text as it is.</summary>
+        public static Error From(string message)
+        {
+            try { return Newtonsoft.Json.JsonConvert.DeserializeObject<Error>(message); }
+            catch (Newtonsoft.Json.JsonException) { return new Error { error = message }; }
+        }
     }
 
     public class localStorageKeys

@@ -208,15 +208,15 @@ namespace NorsaNex.Services
         /// ??? To change the user region
         /// </summary>
         /// <param name="regions"></param>
-        public void requestRegionChange(RegionsList regions)
+        public async Task requestRegionChange(RegionsList regions)
         {
             savedUserRegionData regionData = new savedUserRegionData();
             regionData.RegionId = regions.id;
             regionData.RegionName = regions.name;
-            localStorageService?.SetItemAsync(localStorageKeys.userRegionData, regionData);
+            await localStorageService.SetItemAsync(localStorageKeys.userRegionData, regionData);
             //delete  local storage
-            localStorageService?.RemoveItemAsync(localStorageKeys.orderDetails);
-            localStorageService?.RemoveItemAsync(localStorageKeys.CartItems);
+            await localStorageService.RemoveItemAsync(localStorageKeys.orderDetails);
+            await localStorageService.RemoveItemAsync(localStorageKeys.CartItems);
 
             //reload
             navigationManager?.NavigateTo(navigationManager.Uri, true);
@@ -316,7 +316,7 @@ namespace NorsaNex.Services
                             .FirstOrDefault();
 
                 string cultureSerialized = JsonConvert.SerializeObject(modal);
-                localStorageService?.SetItemAsync(localStorageKeys.culture, cultureSerialized);
+                await localStorageService.SetItemAsync(localStorageKeys.culture, cultureSerialized);
                 int lngID = culture.StartsWith("uz") ? 1 : culture.StartsWith("en") ? 3 : 2;
                 httpRequestsService.ChangeLanguage(lngID);
 
@@ -333,7 +333,7 @@ namespace NorsaNex.Services
                             var regionListInChosenLanguage = await menuService.GetRegionsListInChosenLanguage(modal?.id ?? (int)NorsaNex.Assets.Localization.Models.Enum.Language.Uzbek);
                             regionData.RegionName = regionListInChosenLanguage?.Where(x => x?.id == regionData?.RegionId)?.FirstOrDefault()?.name;
                             regionData.RegionId = regionListInChosenLanguage?.Where(x => x?.id == regionData?.RegionId)?.FirstOrDefault()?.id;
-                            localStorageService?.SetItemAsync(localStorageKeys.userRegionData, regionData);
+                            await localStorageService.SetItemAsync(localStorageKeys.userRegionData, regionData);
                         }
                     }
                 }

@@ -61,7 +61,7 @@ public class CostumerService : ICostumerService
             }
             else
             {
-                result!.hasID = false;
+                if (result != null) result.hasID = false;
                 return result;
             }           
         }

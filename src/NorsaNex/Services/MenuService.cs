@@ -103,9 +103,9 @@ public class MenuService : IMenuService
             }
             return model;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            throw new Exception(message);
+            throw new Exception(ex.Message);
         }
     }
 
@@ -127,7 +127,7 @@ public class MenuService : IMenuService
         var message = await getData.Content.ReadAsStringAsync();
         try
         {
-            if (!string.IsNullOrEmpty(message) && message.Contains("error"))
+            if (!string.IsNullOrEmpty(message) && Error.From(message)?.error != null)
             {
                 throw new Exception(message);
             }
@@ -161,9 +161,9 @@ public class MenuService : IMenuService
                 throw new Exception(message);
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            throw new Exception(message);
+            throw new Exception(ex.Message);
         }
     }
     public Task<ResponseFavorite> GetUserFavorite(int? regionId, int language, string userID)

@@ -746,6 +746,11 @@ namespace ObneRix.Pages
                         infoModal = "flex";
                         error.error = exception;
                     }
+                    else
+                    {
+                        error = Error.From(exception);
+                        infoModal = "flex";
+                    }
                 }
 
 
@@ -847,6 +852,7 @@ namespace ObneRix.Pages
 
                             addRemoveFavorite.customerId = customerId.customerId;
                             addRemoveFavorite.productId = _productIDtoAddRemoveFav;
+                            addRemoveFavorite.isFavorite = true;
                             try
                             {
 
@@ -888,7 +894,7 @@ namespace ObneRix.Pages
                             addRemoveFavorite.customerId = customerID.customerId;
                             addRemoveFavorite.productId = _productIDtoAddRemoveFav;
                             addRemoveFavorite.isFavorite = true;
-                            costumerService.AddRemoveFavorite(addRemoveFavorite);
+                            await costumerService.AddRemoveFavorite(addRemoveFavorite);
                         }
                         var tempProductId = stateContainer?.tempProductIdToAddFavList;
                         if (tempProductId != null)
@@ -902,7 +908,7 @@ namespace ObneRix.Pages
             }
             catch (Exception ex)
             {
-                errorBaseModal = System.Text.Json.JsonSerializer.Deserialize<ErrorBaseModal>(ex?.Message);
+                errorBaseModal = new ErrorBaseModal { error = Error.From(ex?.Message)?.error };
                 _confirmCodeError = errorBaseModal?.error;
                 _confrimCodeFialed = true;
                 borderShadow = "0px 0px 10px rgba(229, 45, 43, 0.5); color: #E52D2B";

@@ -508,6 +508,7 @@ namespace ObneRix.Pages
                             var customerResult = new Models.Costumer.customerID();
 
                             customerResult.customerId = customerUpdateModal.id;
+                            customerID = customerResult;
 
                             if (localStorageService != null)
                             {
@@ -526,7 +527,7 @@ namespace ObneRix.Pages
                         {
                             customerCreateModal.phone1 = createUserModal.phone;
                             customerCreateModal.firstName = createUserModal.name;
-                            customerCreateModal.language = 1;
+                            customerCreateModal.language = confirmSMS.language;
                             customerCreateModal.firstName = createUserModal.name;
 
                             var customerCreateResponse = await costumerService.CreateCustomer(customerCreateModal);
@@ -561,7 +562,7 @@ namespace ObneRix.Pages
                 }
                 catch (Exception ex)
                 {
-                    errorBaseModal = System.Text.Json.JsonSerializer.Deserialize<ErrorBaseModal>(ex?.Message);
+                    errorBaseModal = new ErrorBaseModal { error = Error.From(ex?.Message)?.error };
                     _confirmCodeError = errorBaseModal?.error;
                     _confirmCodeFailed = true;
 

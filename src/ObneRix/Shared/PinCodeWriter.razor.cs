@@ -161,7 +161,7 @@ public class PinCodeWriter : ComponentBase
 		// With a null Code the lifted comparison is false, so inputCleared is not raised.
 		if (Code?.Length <= 3)
 		{
-			BorderShadow = "box-shadow: 0px 0px 10px rgba(0, 0, 0, 0.1); color:black";
+			BorderShadow = "0px 0px 10px rgba(0, 0, 0, 0.1); color:black";
 			inputCleared?.Invoke(false);
 		}
 		// Only an exactly four-character code goes to CheckCode and enables confirmation; any

@@ -382,7 +382,7 @@ namespace ObneRix.Shared
                 navigationManager?.NavigateTo("/Home");
                 return;
             }
-            navigationManager?.NavigateTo($"{redirectUrl}/{redirectUrl2}");
+            navigationManager?.NavigateTo(navigationManager.BaseUri + $"{redirectUrl}/{redirectUrl2}");
         }
         public async void AddToFavorite()
         {

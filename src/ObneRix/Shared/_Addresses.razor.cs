@@ -33,6 +33,7 @@ public class _Addresses : ComponentBase
     public Action<string>? title { get; set; }
     private CustomerDetails customerDetails { get; set; } = new CustomerDetails();
     private bool _loading { get; set; }
+    private Error error;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -65,6 +66,7 @@ public class _Addresses : ComponentBase
             builder.OpenComponent<_EmptyAddresses>(11);
             builder.CloseComponent();
         }
+        _infoModal.ShowError(builder, 12, localizer["Information"], error);
         builder.CloseElement();
     }
 
@@ -106,7 +108,7 @@ public class _Addresses : ComponentBase
                 StateHasChanged();
             }
         }
-        catch (Exception ax) { }
+        catch (Exception ax) { error = Error.From(ax.Message); }
         // Reached after the try block whether it finished or threw, so the loading image is
         // replaced in every case.
         _loading = false;

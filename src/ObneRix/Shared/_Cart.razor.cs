@@ -91,15 +91,15 @@ namespace ObneRix.Shared
             {
                 if (localStorageService != null && costumerService!=null)
                 {
+                    if (commonMethodService != null)
+                    {
+                        regionData = await commonMethodService.GetUserRegion();
+                    }
                     await GetCartItemsFromLocalStorage();
                     customerID = new customerID();
                     customerID = await localStorageService.GetItemAsync<customerID>(localStorageKeys.customerID);
                     try
                     {
-                        if (commonMethodService != null)
-                        {
-                            regionData = await commonMethodService.GetUserRegion();
-                        }
                         if(customerID!=null)
                         {
                             customerDetails = await costumerService.getCustomerDetails(customerID.customerId, 1);
@@ -159,8 +159,12 @@ namespace ObneRix.Shared
                     calculateTotalPrice();
                     StateHasChanged();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    error = Models.Error.From(ex.Message);
+                    infoModalGlobal = "grid";
+                    calculateTotalPrice();
+                    StateHasChanged();
                 }
             }
         }
@@ -244,10 +248,15 @@ namespace ObneRix.Shared
                     StateHasChanged();
                 }
             }
-            catch (Exception)
+            catch (JsonException)
             {
                 localStorageService?.RemoveItemAsync(localStorageKeys.orderDetails);
                 localStorageService?.RemoveItemAsync(localStorageKeys.CartItems);
+            }
+            catch (Exception ex)
+            {
+                error = Models.Error.From(ex.Message);
+                infoModalGlobal = "grid";
             }
         }
         public async Task<CustomerDetails> returnCustomerDetails()
@@ -563,7 +572,7 @@ namespace ObneRix.Shared
 
                     createOrder.order.orderItems = data;
                 }
-                createOrder.plannedDateTime = plannedDateTime.ToString();
+                createOrder.plannedDateTime = pTime;
 
                 return createOrder;
             }
@@ -580,7 +589,7 @@ namespace ObneRix.Shared
             {
                 createOrder = await makeOrderModal();
                 createOrder.paymentPhone = createOrder?.paymentPhone?.Replace("+", "").Replace("(", "").Replace(")", "").Replace(" ", "");
-                createOrder.plannedDateTime = plannedDateTime != null ? DateTime.Today.Add(plannedDateTime.Value.ToTimeSpan()).ToString("yyyy-MM-ddTHH:mm:ss.fffZ") : null;
+                createOrder.plannedDateTime = plannedDateTime != null ? DateTime.Today.Add(plannedDateTime.Value.ToTimeSpan()).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ") : null;
 
                 if (createOrder?.paymentTypeId == 0 && stateContainer?.totalAmountdbl > 300000) // cash
                 {
@@ -608,7 +617,7 @@ namespace ObneRix.Shared
             }
             catch (Exception ex)
             {
-                error = JsonConvert.DeserializeObject<Models.Error>(ex.Message);
+                error = Models.Error.From(ex.Message);
                 infoModalGlobal = "grid";
                 StateHasChanged();
             }

@@ -59,9 +59,9 @@ public class _EmptyCart : ComponentBase
     [Inject]
     private IStringLocalizer<Resources.Resource> localizer { get; set; }
 
-    public void openHome()
+    public async Task openHome()
     {
-        localStorageService?.SetItemAsync<string>(localStorageKeys.ActiveComponent, "menu");
+        await localStorageService.SetItemAsync<string>(localStorageKeys.ActiveComponent, "menu");
         navigationManager?.NavigateTo("/", true);
     }
 }

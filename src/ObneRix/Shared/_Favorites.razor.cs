@@ -63,6 +63,7 @@ namespace ObneRix.Shared
     private string? productDescription;
     private string? productImg;
     private string? productID;
+    private Error? error;
     /// <summary>
     /// Set true in OnInitializedAsync and cleared only in the finally block of
     /// GetOrderDetailsFromLocalStorage or when the last favourite is removed. The spinner shows
@@ -363,6 +364,7 @@ namespace ObneRix.Shared
         __builder.CloseElement();
         __builder.CloseElement();
         __builder.CloseElement();
+        _infoModal.ShowError(__builder, 166, localizer["Information"], error);
     }
     protected override async Task OnInitializedAsync()
     {
@@ -790,9 +792,9 @@ namespace ObneRix.Shared
     {
         if (orderItemViewModels?.Count > 0 || orderItemViewModels?.FirstOrDefault(x => x.productId != productID) is null)
         {
-            // Looks the product up in the favourites list. If it is not found, the new line has
-            // only quantity 1 set and its other fields are null.
-            var product = products?.FirstOrDefault(x => x.id == productID);
+            // Looks the product up in the favourites list, or in the region menu once the overlay
+            // has unmarked it and it has left that list.
+            var product = products?.FirstOrDefault(x => x.id == productID) ?? regionMenuModel?.products?.FirstOrDefault(x => x.id == productID);
             var orderItemView = new OrderItemViewModel()
             {
                 productId = product?.id,
@@ -844,7 +846,7 @@ namespace ObneRix.Shared
     }
     /// <summary>
     /// Replaces the cart with the stored list, then starts the product loading. If reading or
-    /// parsing throws, GetOrderDetailsFromLocalStorage is skipped and loading stays true.
+    /// parsing throws, the products load all the same.
     /// </summary>
     public async Task GetCartItemsFromLocalStorage()
     {
@@ -866,6 +868,7 @@ namespace ObneRix.Shared
             }
             catch (Exception?)
             {
+                await GetOrderDetailsFromLocalStorage();
             }
         }
     }
@@ -957,8 +960,9 @@ namespace ObneRix.Shared
             #endregion
             StateHasChanged();
         }
-        catch (Exception?)
+        catch (Exception ex)
         {
+            error = Error.From(ex.Message);
         }
         finally
         {

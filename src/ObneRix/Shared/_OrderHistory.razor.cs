@@ -32,6 +32,7 @@ public class _OrderHistory : ComponentBase
     DateTime lastClickTime;
     const double  DoubleTapMaxDuration = 500;
     bool loading;
+    Error error;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -128,6 +129,7 @@ public class _OrderHistory : ComponentBase
 
         builder.OpenComponent<_EmptyOrderHistory>(57);
         builder.CloseComponent();
+        _infoModal.ShowError(builder, 58, localizer["Information"], error);
     }
 
     protected override async Task OnInitializedAsync()
@@ -150,10 +152,11 @@ public class _OrderHistory : ComponentBase
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-                    
+            error = Error.From(ex.Message);
         }
+        loading = false;
     }
 
     bool _showDetails;

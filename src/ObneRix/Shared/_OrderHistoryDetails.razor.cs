@@ -25,9 +25,9 @@ namespace ObneRix.Shared;
     /// The markup is built by hand with RenderTreeBuilder. Each call carries a fixed sequence
     /// number that the renderer uses to match frames between renders, so the numbers must stay
     /// unique and keep their place. Any new call needs a number not used elsewhere, and the highest
-    /// used is 240.
+    /// used is 245, by the error modal from 241.
     /// </summary>
-    public class _OrderHistoryDetails : ComponentBase
+    public class _OrderHistoryDetails : ComponentBase, IDisposable
     {
         /// <summary>
         /// Added as an empty attribute to every element, and written literally into the raw markup
@@ -77,6 +77,8 @@ namespace ObneRix.Shared;
 
         bool toastVisible = false;
         bool loading = false;
+        bool disposed;
+        Models.Error error;
         public List<OrderItemViewModel> orderItemViewModels { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -106,6 +108,7 @@ namespace ObneRix.Shared;
             // visible.
             builder.AddMarkupContent(199, "    \n    \n    \n         \n");
             RenderInfoModal(builder);
+            _infoModal.ShowError(builder, 241, localizer["Information"].Value, error);
         }
 
         private void RenderOrderItems(RenderTreeBuilder builder)
@@ -538,10 +541,11 @@ namespace ObneRix.Shared;
 					await GetCartItemsFromLocalStorage();
 				}
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                error = Models.Error.From(ex.Message);
             }
-			// Reached both after success and after a swallowed exception, so the loading image
+			// Reached both after success and after a failure, so the loading image
 			// never stays on screen. The framework renders again once this method completes.
 			loading = false;
         }
@@ -560,9 +564,10 @@ namespace ObneRix.Shared;
         {
             // The loop condition is checked against whatever historyDetails holds at that moment.
             // Before the initial load returns, that is the empty starting object, so the loop is
-            // entered. It stops only after a fetched status is completed or cancelled.
+            // entered. It stops after a fetched status is completed or cancelled, or once the
+            // component is disposed.
             while (historyDetails.statusCode != OrderStatus.OrderCompleted &&
-                historyDetails.statusCode != OrderStatus.OrderCancelled)
+                historyDetails.statusCode != OrderStatus.OrderCancelled && !disposed)
             {
                 try
                 {
@@ -584,6 +589,8 @@ namespace ObneRix.Shared;
                 await Task.Delay(30000);
             }
         }
+
+        public void Dispose() => disposed = true;
 
         private void SaveItemsInLocalStorage()
         {

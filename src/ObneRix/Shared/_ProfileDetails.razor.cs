@@ -198,7 +198,7 @@ namespace ObneRix.Shared
 
 
 
-                            var unformatedNumber = Regex.Replace(this.customerDetails?.phone1!, @"\D", "");
+                            var unformatedNumber = Regex.Replace(this.customerDetails?.phone1 ?? "", @"\D", "");
                             string tempPhoneNumber = "";
                             var formattedPhone = "+998";
                             if (unformatedNumber.Length >= 9)
@@ -325,7 +325,7 @@ namespace ObneRix.Shared
                     if (e.Message != null)
                     {
                         _updateError = true;
-                        error = JsonConvert.DeserializeObject<Models.Error>(e.Message);
+                        error = Models.Error.From(e.Message);
                         updateClientModal = "none";
                         logoutModal = "grid";
                         modelConent = error?.error;

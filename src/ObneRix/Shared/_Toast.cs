@@ -71,6 +71,9 @@ namespace ObneRix.Shared
 
         public async Task show(string toastMessage, int? count)
         {
+            toastText = toastMessage;
+            this.count = count;
+            StateHasChanged();
             await jSRuntime.InvokeVoidAsync("maketoast");
         }
     }

@@ -37,6 +37,20 @@ public partial class _infoModal
     }
 
 
+    /// <summary>
+    /// Places this modal with a failure's text, shown while error is set, for a page that has no
+    /// other place to tell of it.
+    /// </summary>
+    public static void ShowError(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, string title, Models.Error error)
+    {
+        builder.OpenComponent<_infoModal>(sequence);
+        builder.AddAttribute(sequence + 1, "title", title);
+        builder.AddAttribute(sequence + 2, "content", error?.error);
+        builder.AddAttribute(sequence + 3, "buttonOkContent", "Ok");
+        builder.AddAttribute(sequence + 4, "display", error == null ? "none" : "grid");
+        builder.CloseComponent();
+    }
+
     private void confirmButton()
     {
         display = "none";

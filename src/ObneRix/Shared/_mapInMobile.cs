@@ -236,6 +236,9 @@ namespace ObneRix.Shared
 				}
 				catch (Exception ex)
 				{
+					error = Error.From(ex.Message);
+					infoModalGlobal = "grid";
+					StateHasChanged();
 				}
 			}
 		}
@@ -303,7 +306,7 @@ namespace ObneRix.Shared
 
 			try
 			{
-				if (orderDetailsView is not null && confirmAble is true)
+				if (orderDetailsView?.address is not null && confirmAble is true)
 				{
 
 					customerID customer = new();
@@ -357,7 +360,7 @@ namespace ObneRix.Shared
 							orderDetailsView.deliveryPriceStr = String.Format(format, "{0:N0}", menuModel.priceOfDelivery);
 						}
 						string orderPlace = JsonConvert.SerializeObject(orderDetailsView);
-						localStorageService?.SetItemAsync<string>(localStorageKeys.orderDetails, orderPlace);
+						await localStorageService.SetItemAsync<string>(localStorageKeys.orderDetails, orderPlace);
 						jSRuntime?.InvokeVoidAsync("putText", "deliveryText", localizer["Delivery"] );
 
 
@@ -367,7 +370,7 @@ namespace ObneRix.Shared
 						}
 						else
 						{
-							navigationManager?.NavigateTo(redirectUrl);
+							navigationManager?.NavigateTo(navigationManager.BaseUri + redirectUrl);
 						}
 
 
@@ -403,10 +406,12 @@ namespace ObneRix.Shared
                 if (string.IsNullOrEmpty(ex.Message))
 				{
 					error.error = $"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
+					infoModalGlobal = "grid";
+					StateHasChanged();
 				}
 				else
 				{
-					this.error = JsonConvert.DeserializeObject<Error>(ex.Message);
+					this.error = Error.From(ex.Message);
 					infoModalGlobal = "grid";
 					StateHasChanged();
 				}

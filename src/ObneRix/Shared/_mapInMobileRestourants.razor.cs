@@ -151,8 +151,9 @@ public class _mapInMobileRestourants : ComponentBase
         navigationManager?.NavigateTo("/ordertype");
     }
 
-    void confirmTakeOutPoint()
+    async Task confirmTakeOutPoint()
     {
+        if (restaurants?.id is null) return;
         try
         {
             orderDetailsViewModal = new OrderDetailsViewModal
@@ -168,12 +169,12 @@ public class _mapInMobileRestourants : ComponentBase
                 restaurantId = restaurants?.id,
             };
             string token = JsonConvert.SerializeObject(orderDetailsViewModal);
-            localStorageService?.SetItemAsync<string>(localStorageKeys.orderDetails,token);
+            await localStorageService.SetItemAsync<string>(localStorageKeys.orderDetails,token);
             string delivery = localizer["Pickup"];
             jSRuntime?.InvokeVoidAsync("putText", "deliveryText", delivery);
             if (redirectUrl is null)
             {
-                localStorageService?.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
+                await localStorageService.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
                 navigationManager?.NavigateTo($"Home",true);
             }
             else

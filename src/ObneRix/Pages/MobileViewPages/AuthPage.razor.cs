@@ -77,14 +77,14 @@ namespace ObneRix.Pages.MobileViewPages
         {
             optionalUpdateCustomer = stateContainer?.optionalUpdateCustomer;
 
-            if (optionalUpdateCustomer != null)
-            {
-                await sendSMS(optionalUpdateCustomer);
-            }
-
             if (commonMethodService != null)
             {
                 culture = await commonMethodService.GetUserLanguage();
+            }
+
+            if (optionalUpdateCustomer != null)
+            {
+                await sendSMS(optionalUpdateCustomer);
             }
         }
 
@@ -114,7 +114,7 @@ namespace ObneRix.Pages.MobileViewPages
             {
                 if (url != null)
                 {
-                    navigationManager?.NavigateTo($"{url}/{url2}".TrimEnd('/'), false);
+                    navigationManager?.NavigateTo(navigationManager.BaseUri + $"{url}/{url2}".TrimEnd('/'), false);
                 }
                 else
                 {
@@ -259,14 +259,14 @@ namespace ObneRix.Pages.MobileViewPages
                         }
                         else
                         {
-                            navigationManager?.NavigateTo(url, false);
+                            navigationManager?.NavigateTo(navigationManager.BaseUri + url, false);
                         }
                         StateHasChanged();
                     }
                 }
                 catch (Exception e)
                 {
-                    errorBaseModal = System.Text.Json.JsonSerializer.Deserialize<ErrorBaseModal>(e?.Message);
+                    errorBaseModal = new ErrorBaseModal { error = Error.From(e?.Message)?.error };
 
                     _confirmCodeError = errorBaseModal?.error;
                     _confrimCodeFailed = true;
@@ -316,6 +316,7 @@ namespace ObneRix.Pages.MobileViewPages
                     sendSMSResponse = await costumerService.SendSMS(sendSMSModal);
                     if (optionalUpdateCustomer != null && optionalUpdateCustomer.paramsPassed)
                     {
+                        sendSMSResponse ??= new sendSMSModalResponse();
                         sendSMSResponse.hasID = true;
                         sendSMSResponse.customerId = optionalUpdateCustomer.customerId;
                     }

@@ -105,6 +105,7 @@ namespace ObneRix.Pages.MobileViewPages
                 builder.CloseElement();
             }
             builder.CloseElement();
+            Shared._infoModal.ShowError(builder, 11, localizer["Information"].Value, error);
         }
 
         private void RenderTabs(RenderTreeBuilder builder)
@@ -247,7 +248,7 @@ namespace ObneRix.Pages.MobileViewPages
             }
             catch (Exception e)
             {
-
+                error = Models.Error.From(e.Message);
             }
             // Reached whether the request succeeded or threw, so the spinner is cleared in both
             // cases; the following StateHasChanged draws the list or the empty container.
@@ -255,6 +256,7 @@ namespace ObneRix.Pages.MobileViewPages
             StateHasChanged();
         }
         public string address;
+        Models.Error error;
         public string lang;
         public string currentUrl;
 
@@ -269,7 +271,7 @@ namespace ObneRix.Pages.MobileViewPages
         /// <summary>
         /// Shows the map container first, then loads the region and hands the data to the
         /// initBranchesMap script; if any step throws, isMapOpen stays set, so the empty map
-        /// container remains on screen.
+        /// container remains on screen, under the error.
         /// </summary>
         private async Task openMap()
         {
@@ -287,6 +289,7 @@ namespace ObneRix.Pages.MobileViewPages
             }
             catch (Exception e)
             {
+                error = Models.Error.From(e.Message);
             }
         }
     }

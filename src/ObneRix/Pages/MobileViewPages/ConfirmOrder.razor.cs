@@ -438,6 +438,8 @@ namespace ObneRix.Pages.MobileViewPages
                     {
                         orderDetailsView = JsonConvert.DeserializeObject<OrderDetailsViewModal>(orderDetails);
                         isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == 200 ? true : false;
+                        isDelivery = orderDetailsView?.orderType == 0;
+                        StateHasChanged();
                         var getCustomerId = await commonMethod.getCustomerId();
                         string? id = getCustomerId.customerId;
                         regionData = await commonMethod.GetUserRegion();
@@ -553,7 +555,7 @@ namespace ObneRix.Pages.MobileViewPages
                     createOrder.order.orderItems = orderItems;
                 }
 
-                createOrder.plannedDateTime = plannedDateTime.ToString() ?? null;
+                createOrder.plannedDateTime = date;
                 return createOrder;
             }
             catch (Exception ex)
@@ -571,7 +573,7 @@ namespace ObneRix.Pages.MobileViewPages
                 if (plannedDateTime != null)
                 {
                     DateTime? dt = (DateTime?)(DateTime.Today.Add(plannedDateTime.Value.ToTimeSpan()));
-                    string date = dt?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                    string date = dt?.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
                     createOrder.plannedDateTime = date;
                 }
                 else
@@ -609,7 +611,7 @@ namespace ObneRix.Pages.MobileViewPages
             }
             catch (Exception ex)
             {
-                error = JsonConvert.DeserializeObject<Models.Error>(ex.Message);
+                error = Models.Error.From(ex.Message);
                 infoModalGlobal = "grid";
                 StateHasChanged();
             }

@@ -5,7 +5,8 @@
  * to the auth route. Details load either from the orderNumber route parameter or from a tap on a
  * list row, and both paths set _showDetails, format totalAmount and then await
  * SendRequestPeriodically. That loop keeps replacing historyDetails and re-rendering every 30
- * seconds until the status is delivered or cancelled. The back button leaves the page from the
+ * seconds until the status is delivered or cancelled, another order is opened, or the details or
+ * the page are left. The back button leaves the page from the
  * list view, or returns from details to the list.
  */
 using Microsoft.AspNetCore.Components;
@@ -26,7 +27,7 @@ namespace ObneRix.Pages.MobileViewPages
     [Layout(typeof(MobileLayout))]
     [Route("/order-history")]
     [Route("/order-history/{orderNumber}")]
-    public class HistoryOfOrders : ComponentBase
+    public class HistoryOfOrders : ComponentBase, IDisposable
     {
         [Inject] ICostumerService costumerService { get; set; }
         [Inject] ILocalStorageService localStorageService { get; set; }
@@ -39,16 +40,19 @@ namespace ObneRix.Pages.MobileViewPages
         [Parameter] public string orderNumber { get; set; }
         /// <summary>
         /// Polls the details of the order already held in historyDetails and re-renders after each
-        /// answer. The first request goes out at once, with no delay before it. Called with false,
-        /// it returns without sending anything, because the loop condition also tests _shouldRun.
+        /// answer. The first request goes out at once, with no delay before it. Each call first
+        /// stops the loop already running; called with false, it sends nothing.
         /// </summary>
         private async Task SendRequestPeriodically(bool _shouldRun)
         {
+            polling.Cancel();
+            polling = new CancellationTokenSource();
+            var stop = polling.Token;
             // Both sides are cast to int so statusCode and OrderStatus are compared by their
             // numeric values. The check runs before the first request too, so an order that is
             // already finished or cancelled is never polled.
             while ((int)historyDetails.statusCode != (int)OrderStatus.deliveredFinish
-            && (int)historyDetails.statusCode != (int)OrderStatus.cancelled && _shouldRun)
+            && (int)historyDetails.statusCode != (int)OrderStatus.cancelled && _shouldRun && !stop.IsCancellationRequested)
             {
                 try
                 {
@@ -62,17 +66,20 @@ namespace ObneRix.Pages.MobileViewPages
                         (int)historyDetails.statusCode != (int)OrderStatus.cancelled ? true : false;
 
                     StateHasChanged();
-                    // A 30000 ms wait, that is 30 seconds between requests. It comes after
-                    // StateHasChanged, so each new status shows first and the wait follows.
-                    await Task.Delay(30000);
                 }
                 catch (Exception ex)
                 {
 
                 }
-                
+                // A 30000 ms wait, that is 30 seconds between requests, failed ones too. It comes
+                // after StateHasChanged, so each new status shows first and the wait follows.
+                await Task.Delay(30000);
             }
         }
+
+        CancellationTokenSource polling = new CancellationTokenSource();
+
+        public void Dispose() => polling.Cancel();
         /// <summary>
         /// Loads the list only on the first render, once injected services exist. Until then
         /// loading stays true and the page shows the spinner.
@@ -103,9 +110,11 @@ namespace ObneRix.Pages.MobileViewPages
                         StateHasChanged();
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    error = Models.Error.From(ex.Message);
+                    this.loading = false;
+                    StateHasChanged();
                 }
             }
         }
@@ -120,8 +129,8 @@ namespace ObneRix.Pages.MobileViewPages
                 navigationManager?.NavigateTo("account/profile");
             else
             {
-                // Passing false makes the loop condition fail at once, so this await returns
-                // without a request.
+                // Passing false stops the running loop, and this await returns without a
+                // request.
                 await SendRequestPeriodically(false);
                 _showDetails = false;
             }
@@ -139,8 +148,7 @@ namespace ObneRix.Pages.MobileViewPages
         /// </summary>
         OrderHistoryDetails historyDetails { get; set; } = new OrderHistoryDetails();
         /// <summary>
-        /// Formatted "To pay" value. It keeps its previous text whenever a new sum cannot be
-        /// computed.
+        /// Formatted "To pay" value. It is empty whenever a new sum cannot be computed.
         /// </summary>
         private string totalAmount;
         /// <summary>
@@ -164,6 +172,7 @@ namespace ObneRix.Pages.MobileViewPages
                 // Null-conditional access makes the sum nullable. If either operand is null the
                 // result is null, and the formatting below is skipped.
                 var _totalAmount = historyDetails?.priceOfDelivery + historyDetails?.order?.sumOfItems;
+                this.totalAmount = null;
                 if (_totalAmount is not null)
                 {
                     // Cloned because the invariant NumberFormatInfo is read-only. The copy may
@@ -175,6 +184,7 @@ namespace ObneRix.Pages.MobileViewPages
                     // 000".
                     this.totalAmount = _totalAmount.Value.ToString("#,0", nfi);
                 }
+                StateHasChanged();
                 await SendRequestPeriodically(true);
             }
         }
@@ -196,6 +206,7 @@ namespace ObneRix.Pages.MobileViewPages
                     // Same total calculation and formatting as in OnParametersSet. A change to one
                     // should be made in the other as well.
                     var _totalAmount = historyDetails?.priceOfDelivery + historyDetails?.order?.sumOfItems;
+                    this.totalAmount = null;
                     if (_totalAmount is not null)
                     {
                         var nfi = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
@@ -498,6 +509,7 @@ namespace ObneRix.Pages.MobileViewPages
             // Reached when the list is null or empty and loading has finished.
             builder.OpenComponent<_EmptyOrderHistory>(146);
             builder.CloseComponent();
+            _infoModal.ShowError(builder, 147, localizer["Information"], error);
         }
         /// <summary>
         /// Resource keys are the English phrases passed to the indexer, such as "History of
@@ -508,6 +520,8 @@ namespace ObneRix.Pages.MobileViewPages
         /// Starts true so the first render shows the spinner until OnAfterRenderAsync finishes.
         /// </summary>
         private bool loading = true;
+
+        private Models.Error error;
 
     }
 }

@@ -30,6 +30,7 @@ namespace ObneRix.Pages.MobileViewPages
 
 
         private bool _loading = false;
+        private Models.Error error;
 
         /// <summary>
         /// Starts as an empty object rather than null, so until details arrive the markup finds no
@@ -74,7 +75,7 @@ namespace ObneRix.Pages.MobileViewPages
             }
             catch (Exception ex)
             {
-
+                error = Models.Error.From(ex.Message);
             }
             // Placed after the try/catch so it also runs when a call throws; Blazor re-renders
             // once OnInitializedAsync completes, which replaces the loading gif.

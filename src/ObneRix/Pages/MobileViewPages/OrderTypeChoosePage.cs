@@ -139,7 +139,7 @@ namespace ObneRix.Pages.MobileViewPages
         private string _searchDelivery;
 
         /// <summary>
-        /// The setter stores the text and then runs Search, blocking until it finishes.
+        /// The setter stores the text and then starts Search, which it does not wait for.
         /// </summary>
         public string searchDelivery
         {
@@ -147,7 +147,7 @@ namespace ObneRix.Pages.MobileViewPages
             set
             {
                 _searchDelivery = value;
-                Search(value).Wait();
+                _ = Search(value);
 
             }
         }
@@ -322,7 +322,7 @@ namespace ObneRix.Pages.MobileViewPages
                 navigationManager?.NavigateTo("Home");
                 return;
             }
-            navigationManager?.NavigateTo(redirectUrl);
+            navigationManager?.NavigateTo(navigationManager.BaseUri + redirectUrl);
         }
         private void ChangeOrderTypeToTakeOut()
         {
@@ -439,7 +439,7 @@ namespace ObneRix.Pages.MobileViewPages
         /// <summary>
         /// Builds a pickup order from the selected branch with a delivery price of 0, fetches the
         /// menu for the branch's coordinates, saves the order and navigates. If any step throws,
-        /// nothing is saved and the page stays.
+        /// nothing is saved, the page stays and the error is shown.
         /// </summary>
         public async Task confirmPickUpPoint()
         {
@@ -475,7 +475,7 @@ namespace ObneRix.Pages.MobileViewPages
 
                     var json = Newtonsoft.Json.JsonConvert.SerializeObject(orderDetailsViewModal);
 
-                    localStorageService?.SetItemAsync(localStorageKeys.orderDetails, json);
+                    await localStorageService.SetItemAsync(localStorageKeys.orderDetails, json);
 
                     var text = localizer["Pickup"];
                     if (jSRuntime is not null) await jSRuntime.InvokeVoidAsync("putText", "deliveryText", text);
@@ -487,18 +487,21 @@ namespace ObneRix.Pages.MobileViewPages
                     // second segment is present.
                     if (redirectUrl == null && localStorageService != null)
                     {
-                        localStorageService.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
+                        await localStorageService.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
                         navigationManager?.NavigateTo("Home", true);
                     }
                     else if (localStorageService != null)
                     {
                         localStorageService.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
-                        navigationManager?.NavigateTo(string.IsNullOrEmpty(redirectUrl2) ? redirectUrl : $"{redirectUrl}/{redirectUrl2}");
+                        navigationManager?.NavigateTo(navigationManager.BaseUri + (string.IsNullOrEmpty(redirectUrl2) ? redirectUrl : $"{redirectUrl}/{redirectUrl2}"));
                     }
                 }
             }
             catch (Exception e)
             {
+                error = Error.From(e.Message);
+                infoModalGlobal = "grid";
+                StateHasChanged();
             }
         }
 
@@ -518,6 +521,7 @@ namespace ObneRix.Pages.MobileViewPages
                     orderDetailsViewModal.orderType = (int)OrderType.Delivery;
                     Place place = new Place();
                     place = places?.FirstOrDefault(x => x?.id == deliveryPointAddress);
+                    if (place is null) { deliveryPointAddress = null; return; }
 
 
                     (string region, string longitude, string latitude, int? regionId, string msg) = await commonMethodService.GetUserRegionAndSelectedRegion(place);
@@ -560,7 +564,7 @@ namespace ObneRix.Pages.MobileViewPages
 
                     var json = Newtonsoft.Json.JsonConvert.SerializeObject(orderDetailsViewModal);
 
-                    localStorageService?.SetItemAsync(localStorageKeys.orderDetails, json);
+                    await localStorageService.SetItemAsync(localStorageKeys.orderDetails, json);
 
                     var text = localizer["Delivery"];
                     if (jSRuntime is not null) await jSRuntime.InvokeVoidAsync("putText", "deliveryText", text);
@@ -568,14 +572,14 @@ namespace ObneRix.Pages.MobileViewPages
 
                     if (redirectUrl == null)
                     {
-                        localStorageService?.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
+                        await localStorageService.SetItemAsync(localStorageKeys.ActiveComponent, "menu");
                         navigationManager?.NavigateTo("Home", true);
                     }
                     else
                     {
                         // Delivery redirects ignore redirectUrl2 and leave ActiveComponent
                         // unchanged.
-                        navigationManager?.NavigateTo(redirectUrl);
+                        navigationManager?.NavigateTo(navigationManager.BaseUri + redirectUrl);
                     }
                     place = null;
 
@@ -588,8 +592,8 @@ namespace ObneRix.Pages.MobileViewPages
             {
 
                 // An empty exception message means orders are not accepted right now. Otherwise
-                // the message is parsed as a JSON Error, e.g. {"error":"..."}, and the button
-                // offers to change geolocation.
+                // the message is read as a JSON Error, e.g. {"error":"..."}, or shown as it is,
+                // and the button offers to change geolocation.
                 error = new Error();
 
 
@@ -604,7 +608,7 @@ namespace ObneRix.Pages.MobileViewPages
                 else
                 {
                     _notOrderAble = false;
-                    error = Newtonsoft.Json.JsonConvert.DeserializeObject<Error>(e.Message);
+                    error = Error.From(e.Message);
                     buttonContext = localizer["Change geolocation"];
 
                 }

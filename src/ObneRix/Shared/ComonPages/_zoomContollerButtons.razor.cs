@@ -310,7 +310,7 @@ namespace ObneRix.Shared.ComonPages
         /// true then reloads the current address from the server instead of routing inside the
         /// running app.
         /// </summary>
-        public void ConirmRegion()
+        public async Task ConirmRegion()
         {
             if(regionData != null)
             {
@@ -323,7 +323,7 @@ namespace ObneRix.Shared.ComonPages
                 }
                 regionData.RegionName = regionData.RegionName ?? tashkentName;
                 regionData.RegionId = regionData.RegionId ?? 0;
-                localStorageService?.SetItemAsync(localStorageKeys.userRegionData, regionData);
+                await localStorageService.SetItemAsync(localStorageKeys.userRegionData, regionData);
                 Visivblity = false;
                 navigationManager?.NavigateTo(navigationManager.Uri, true);
             }

@@ -1306,15 +1306,15 @@ namespace ObneRix.Shared.Layouts
 
         }
 
-        public void RequestRegionChange(Models.Regions.RegionsList regions)
+        public async Task RequestRegionChange(Models.Regions.RegionsList regions)
         {
             if (regionData != null)
             {
                 regionData.RegionId = regions.id;
                 regionData.RegionName = regions.name;
-                localStorageService?.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
-                localStorageService?.RemoveItemAsync(localStorageKeys.orderDetails);
-                localStorageService?.RemoveItemAsync(localStorageKeys.CartItems);
+                await localStorageService.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
+                await localStorageService.RemoveItemAsync(localStorageKeys.orderDetails);
+                await localStorageService.RemoveItemAsync(localStorageKeys.CartItems);
                 navigationManager?.NavigateTo(navigationManager.Uri, true);
             }
         }
@@ -1327,7 +1327,7 @@ namespace ObneRix.Shared.Layouts
                 {
                     var c = cultureModelDisplay?.Where(x => x?.name == culture)?.FirstOrDefault();
                     var serlizeCulture = JsonConvert.SerializeObject(c);
-                    localStorageService?.SetItemAsync<string>(localStorageKeys.culture, serlizeCulture);
+                    await localStorageService.SetItemAsync<string>(localStorageKeys.culture, serlizeCulture);
                     Models.Regions.RegionsList regionsList = new Models.Regions.RegionsList();
                     if (menuService != null)
                     {
@@ -1339,7 +1339,7 @@ namespace ObneRix.Shared.Layouts
 
                         if (regionData != null)
                         {
-                            localStorageService.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
+                            await localStorageService.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
                             this.regionData.RegionName = regionData.RegionName;
                             this.regionData.RegionId = regionData.RegionId;
                             this.StateHasChanged();
@@ -1447,7 +1447,7 @@ namespace ObneRix.Shared.Layouts
                     }
                     catch (Exception ex)
                     {
-
+                        buttonClicked = false;
                     }
 
 
@@ -1535,7 +1535,7 @@ namespace ObneRix.Shared.Layouts
 
 
                     var serializedOrder = JsonConvert.SerializeObject(orderDetailsViewModal);
-                    localStorageService?.SetItemAsync<string>(localStorageKeys.orderDetails, serializedOrder);
+                    await localStorageService.SetItemAsync<string>(localStorageKeys.orderDetails, serializedOrder);
 
                 }
                 mapModalVisibility = "none";
@@ -1545,7 +1545,7 @@ namespace ObneRix.Shared.Layouts
             }
             catch (Exception ex)
             {
-                error = JsonConvert.DeserializeObject<Error>(ex.Message);
+                error = Error.From(ex.Message);
                 infoModalGlobal = "grid";
                 this.StateHasChanged();
             }
@@ -1614,7 +1614,7 @@ namespace ObneRix.Shared.Layouts
                                 };
 
                                 var serializedOrder = JsonConvert.SerializeObject(orderDetailsViewModal);
-                                localStorageService?.SetItemAsync<string>(localStorageKeys.orderDetails, serializedOrder);
+                                await localStorageService.SetItemAsync<string>(localStorageKeys.orderDetails, serializedOrder);
 
                                 mapModalVisibility = "none";
                                 _mapModalClosAble = true;
@@ -1650,10 +1650,12 @@ namespace ObneRix.Shared.Layouts
                 {
                     _notOrderAble = true;
                     error.error = (string)$@"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
+                    infoModalGlobal = "grid";
+                    this.StateHasChanged();
                     return;
                 }
 
-                error = JsonConvert.DeserializeObject<Error>(ex.Message);
+                error = Error.From(ex.Message);
                 infoModalGlobal = "grid";
                 this.StateHasChanged();
             }
@@ -2144,9 +2146,9 @@ namespace ObneRix.Shared.Layouts
             RequestRegionChange(r);
         }
 
-        private void SaveUserRegionData()
+        private async void SaveUserRegionData()
         {
-            localStorageService?.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
+            await localStorageService.SetItemAsync<Models.Helper.savedUserRegionData>(localStorageKeys.userRegionData, regionData);
             regionModalVisiblity = false;
             navigationManager?.NavigateTo("",true);
         }
