@@ -55,6 +55,13 @@ public class JobTests : AppTest
 
         home.Render(p => p.Add(x => x.auth, "nothing like it"));
         home.WaitForAssertion(() => Assert.Contains("Nothing was found for your request :(", home.Markup), TimeSpan.FromSeconds(10));
+
+        home.Render(p => p.Add(x => x.auth, (string)null));
+        home.WaitForAssertion(() =>
+        {
+            Assert.DoesNotContain("Nothing was found for your request :(", home.Markup);
+            Assert.Contains("KLASSIK LAVASH", home.Markup);
+        }, TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -189,6 +196,27 @@ public class JobTests : AppTest
         empty.WaitForAssertion(() => Assert.Contains("Your cart is empty :(", empty.Markup), TimeSpan.FromSeconds(10));
     }
 
+    [Fact]
+    public void Cart_keeps_its_lines_and_tells_why_when_the_menu_or_an_image_cannot_be_had()
+    {
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        Cart(("p-cola", 2, 9000));
+        Backend.Clock.Fixed = DateTime.Today.AddHours(5);
+        try
+        {
+            var closed = Render<_Cart>();
+            closed.WaitForAssertion(() => Assert.Contains("10:00-03:00", closed.Markup), TimeSpan.FromSeconds(10));
+            Assert.True(Storage.Items.ContainsKey(localStorageKeys.CartItems));
+            Assert.True(Storage.Items.ContainsKey(localStorageKeys.orderDetails));
+        }
+        finally { Backend.Clock.Fixed = DateTime.Today.AddHours(12); }
+
+        Store(localStorageKeys.CartItems, new[] { new OrderItemViewModel { productId = "p-cola", name = "p-cola", quantity = 2, price = 9000, imagePath = "p-cola.png" } });
+        Backend.Down = "/images/GetImage";
+        var noImage = Render<_Cart>();
+        noImage.WaitForAssertion(() => Assert.Contains("Service Unavailable", noImage.Markup), TimeSpan.FromSeconds(10));
+    }
+
     /// <summary>The cart of a signed-in customer with a confirmed address: Checkout, then Confirm in its modal.</summary>
     IRenderedComponent<_Cart> Checkout(params (string id, int quantity, double price)[] lines)
     {
@@ -235,6 +263,7 @@ public class JobTests : AppTest
         state.SetTotalAmountToPay(total.ToString());
         state.SetDeliverTotal(total);
         var confirm = Render<ObneRix.Pages.MobileViewPages.ConfirmOrder>();
+        confirm.WaitForAssertion(() => Assert.NotNull(confirm.Find(".input-time")), TimeSpan.FromSeconds(10));
         if (Storage.Items.ContainsKey(localStorageKeys.customerID)) WaitFor(() => confirm.Instance.customerDetails?.id != null);
         Click(confirm, ".red-coninue");
         return confirm;
@@ -253,10 +282,15 @@ public class JobTests : AppTest
     }
 
     [Fact]
-    public void Mobile_confirm_refuses_cash_over_the_limit()
+    public async Task Mobile_confirm_refuses_cash_over_the_limit_and_tells_why_an_order_failed()
     {
         var confirm = ConfirmOnMobile(16, 394000);
         confirm.WaitForAssertion(() => Assert.Contains("Cash orders over 300 000 sum are not accepted", confirm.Markup), TimeSpan.FromSeconds(10));
+
+        await SignIn("998901120009", "Shahlo");
+        Backend.Down = "/delivery/Create";
+        var failed = ConfirmOnMobile(1, 34000);
+        failed.WaitForAssertion(() => Assert.Contains("Service Unavailable", failed.Markup), TimeSpan.FromSeconds(10));
     }
 
     IRenderedComponent<ObneRix.Pages.MobileViewPages.AuthPage> SendCode(string name, string phone)
@@ -298,6 +332,40 @@ public class JobTests : AppTest
         Assert.False(Storage.Items.ContainsKey(localStorageKeys.customerID));
     }
 
+    /// <summary>The desktop sign-in modal of Home or Profile: name, phone, Confirm, then the code and the code step's button.</summary>
+    static void SignInOnModal<T>(IRenderedComponent<T> page, string phone, string confirmCode) where T : IComponent
+    {
+        page.WaitForAssertion(() => page.Find(".modal-background input[placeholder='Name']:not([id])").Input("Malika"), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => page.FindAll(".modal-background .mask-input").Last().Input($"({phone[3..5]}) {phone[5..8]} {phone[8..10]} {phone[10..]}"), TimeSpan.FromSeconds(10));
+        Click(page, ".modal-footer button", b => b.TextContent.Trim() == "Confirm");
+        page.WaitForAssertion(() => page.Find("#pinInput").Input(Backend.Codes[phone]), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => page.Find("#pinInput").KeyUp(), TimeSpan.FromSeconds(10));
+        Click(page, ".modal-footer button", b => b.TextContent.Trim() == confirmCode);
+    }
+
+    [Fact]
+    public void Sign_in_tells_why_a_code_could_not_be_confirmed_on_every_form()
+    {
+        var auth = SendCode("Malika", "(90) 111 22 66");
+        Backend.Down = "/sms/Confirm";
+        EnterCode(auth, sent => sent, "998901112266");
+        auth.WaitForAssertion(() => Assert.Contains("Service Unavailable", auth.Markup), TimeSpan.FromSeconds(10));
+
+        Backend.Down = null;
+        var home = RenderHome();
+        Click(home, ".heart-icon");
+        Backend.Down = "/sms/Confirm";
+        SignInOnModal(home, "998901112277", "Login");
+        home.WaitForAssertion(() => Assert.Contains("Service Unavailable", home.Markup), TimeSpan.FromSeconds(10));
+
+        Backend.Down = null;
+        var profile = Render<Profile>(p => p.Add(x => x.activeComponent, "profile"));
+        Backend.Down = "/sms/Confirm";
+        SignInOnModal(profile, "998901112288", "Confirm");
+        profile.WaitForAssertion(() => Assert.Contains("Service Unavailable", profile.Markup), TimeSpan.FromSeconds(10));
+        Assert.False(Storage.Items.ContainsKey(localStorageKeys.customerID));
+    }
+
     [Fact]
     public async Task A_hearted_product_is_listed_in_favourites()
     {
@@ -309,6 +377,21 @@ public class JobTests : AppTest
         WaitFor(() => menu.GetRegionMenu(0, 1, id).Result.products.Any(p => p._isFavorite));
         var favorites = Render<_Favorites>();
         favorites.WaitForAssertion(() => Assert.Contains("KLASSIK LAVASH", favorites.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task A_favourite_unmarked_in_its_overlay_can_still_be_added_to_the_cart()
+    {
+        var id = await SignIn("998901120010", "Kamola");
+        await Customers.AddRemoveFavorite(new Models.Costumer.AddRemoveFavoriteModal { customerId = id, productId = "p-classic-wrap", isFavorite = true });
+        Storage.Items[localStorageKeys.userRegionData] = "{\"RegionId\":0,\"RegionName\":\"Toshkent\"}";
+        Store(localStorageKeys.orderDetails, Chilonzor);
+        var favorites = Render<_Favorites>();
+        Click(favorites, ".product-name");
+        Click(favorites, ".modal-map span.cursor-pointer", e => e.QuerySelector("img[src*=heart]") != null);
+        WaitFor(() => !Services.GetRequiredService<IMenuService>().GetRegionMenu(0, 1, id).Result.products.Any(p => p._isFavorite));
+        Click(favorites, ".modal-map .red-button");
+        WaitFor(() => Stored<List<OrderItemViewModel>>(localStorageKeys.CartItems)?.SingleOrDefault()?.productId == "p-classic-wrap");
     }
 
     [Fact]
@@ -340,6 +423,11 @@ public class JobTests : AppTest
         WaitFor(() => Customers.getCustomerDetails(id, 3).Result.firstName == "Umidjon");
         Assert.Equal("998901120006", (await Customers.getCustomerDetails(id, 3)).phone1);
         Assert.DoesNotContain(Backend.Codes.Keys, k => k.StartsWith("998998"));
+
+        Backend.Down = "/customers/Update";
+        Click(details, "button", b => b.TextContent.Trim() == "Edit data");
+        EditProfile(details, "Umid Aka");
+        details.WaitForAssertion(() => Assert.Contains("Service Unavailable", details.Markup), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -358,11 +446,17 @@ public class JobTests : AppTest
         });
         var addresses = Render<_Addresses>();
         addresses.WaitForAssertion(() => Assert.Contains("Узбекистан, Ташкент, Navoiy 5", addresses.Markup), TimeSpan.FromSeconds(10));
+
+        Backend.Down = "/customers/Get";
+        var failed = Render<_Addresses>();
+        failed.WaitForAssertion(() => Assert.Contains("Service Unavailable", failed.Markup), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
     public async Task Order_history_lists_orders_and_shows_one_with_its_items_and_sums()
     {
+        var guest = Render<_OrderHistory>();
+        guest.WaitForAssertion(() => Assert.Contains("Alas, you haven't ordered anything yet.", guest.Markup), TimeSpan.FromSeconds(10));
         var id = await SignIn("998901120008", "Bekzod");
         var number = (await Customers.CreateOrder(new CreateOrder
         {
@@ -379,5 +473,11 @@ public class JobTests : AppTest
             Assert.Contains("Узбекистан, Ташкент, Chorsu 3", details.Markup);
             Assert.Contains("64 000", details.Markup);
         }, TimeSpan.FromSeconds(10));
+
+        Backend.Down = "/delivery/List";
+        var failed = Render<_OrderHistory>();
+        failed.WaitForAssertion(() => Assert.Contains("Service Unavailable", failed.Markup), TimeSpan.FromSeconds(10));
+        var failedOnMobile = Render<ObneRix.Pages.MobileViewPages.HistoryOfOrders>();
+        failedOnMobile.WaitForAssertion(() => Assert.Contains("Service Unavailable", failedOnMobile.Markup), TimeSpan.FromSeconds(10));
     }
 }

@@ -1,5 +1,6 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 using Models.Order;
 using Models.Restoraunts;
 using Newtonsoft.Json;
@@ -64,6 +65,44 @@ public class MapTests : AppTest
     }
 
     [Fact]
+    public void Desktop_map_opens_again_after_an_open_that_failed()
+    {
+        var cut = Render<MobileLayout>(p => p.Add(x => x.Body, (RenderFragment)(b => { })));
+        cut.WaitForAssertion(() => Assert.Equal("Toshkent", cut.Find(".regionIdetfierText").TextContent), TimeSpan.FromSeconds(10));
+        var refused = Backend.Refused;
+        Backend.Down = "/restaurants";
+        cut.InvokeAsync(() => cut.Instance.ShowModal());
+        WaitFor(() => Backend.Refused > refused);
+
+        Backend.Down = null;
+        WaitFor(() =>
+        {
+            cut.InvokeAsync(() => cut.Instance.ShowModal());
+            return JSInterop.Invocations["initYandex"].Count > 0;
+        });
+    }
+
+    [Fact]
+    public void Desktop_map_tells_why_a_delivery_address_or_a_branch_could_not_be_confirmed()
+    {
+        var delivery = OpenDesktopMap();
+        delivery.InvokeAsync(() => delivery.Instance.SearchPlacesCallback(Place, true));
+        Backend.Down = "/menu";
+        Click(delivery, "#confirmGeoLocationButton");
+        delivery.WaitForAssertion(() => Assert.Contains("Service Unavailable", delivery.Markup), TimeSpan.FromSeconds(10));
+
+        Backend.Down = null;
+        var pickup = OpenDesktopMap();
+        pickup.WaitForAssertion(() => pickup.FindAll(".language-div .button")[1].Click(), TimeSpan.FromSeconds(10));
+        pickup.WaitForState(() => pickup.Instance.restaurantsList != null, TimeSpan.FromSeconds(10));
+        pickup.InvokeAsync(() => pickup.Instance.getSelectedBranch(Registon));
+        Backend.Down = "/menu";
+        Click(pickup, "button", b => b.GetAttribute("style")?.Contains("#E52D2B") == true && b.TextContent == "Confirm location");
+        pickup.WaitForAssertion(() => Assert.Contains("Service Unavailable", pickup.Markup), TimeSpan.FromSeconds(10));
+        Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
+    }
+
+    [Fact]
     public void Desktop_pickup_branch_picked_on_the_map_is_confirmed()
     {
         var cut = OpenDesktopMap();
@@ -93,15 +132,16 @@ public class MapTests : AppTest
     }
 
     /// <summary>/mobileMap: the point the script hands on, then entrance, floor and apartment, the comment, and Confirm.</summary>
-    void ConfirmOnMobileMap(string details, string comment)
+    IRenderedComponent<_mapInMobile> ConfirmOnMobileMap(string details, string comment, bool point = true)
     {
         var cut = Render<_mapInMobile>();
-        cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
+        if (point) cut.InvokeAsync(() => cut.Instance.getDeliverCords("Узбекистан, Ташкент, 41.28600, 69.20500", 41.2860, 69.2050, "Ташкент"));
         const string inputs = "#locationConfirmModal input:not([disabled])";
         var count = cut.FindAll(inputs).Count;
         for (var i = 0; i < count; i++)
             cut.WaitForAssertion(() => cut.FindAll(inputs)[i].Input(i < count - 1 ? details : comment), TimeSpan.FromSeconds(10));
         cut.WaitForAssertion(() => cut.FindAll("#locationConfirmModal button").Last().Click(), TimeSpan.FromSeconds(10));
+        return cut;
     }
 
     [Fact]
@@ -121,6 +161,44 @@ public class MapTests : AppTest
         ConfirmOnMobileMap("12", "Ring");
 
         Thread.Sleep(1000);
+        Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
+    }
+
+    [Fact]
+    public void Mobile_maps_confirm_nothing_before_a_point_or_a_branch_is_chosen()
+    {
+        ConfirmOnMobileMap("12", "Ring the bell", point: false);
+        var branches = Render<_mapInMobileRestourants>();
+        Click(branches, "#takeAwayConfirmModal button");
+
+        Thread.Sleep(1000);
+        Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
+    }
+
+    [Fact]
+    public async Task Mobile_maps_tell_why_an_address_could_not_be_confirmed_and_drop_a_choice_that_a_new_search_removed()
+    {
+        Backend.Down = "/menu";
+        var map = ConfirmOnMobileMap("12", "Ring the bell");
+        map.WaitForAssertion(() => Assert.Contains("Service Unavailable", map.Markup), TimeSpan.FromSeconds(10));
+        var ordertype = Render<OrderTypeChoosePage>();
+        ordertype.InvokeAsync(() => ordertype.Instance.SearchPlacesCallback(Place));
+        Click(ordertype, ".middle-ordertype .card-shadow");
+        await ordertype.InvokeAsync(() => ordertype.Instance.confirmDeliveryPoint());
+        ordertype.WaitForAssertion(() => Assert.Contains("Service Unavailable", ordertype.Markup), TimeSpan.FromSeconds(10));
+
+        Backend.Down = null;
+        var id = await SignIn("998901130001", "Dilshod");
+        await Services.GetRequiredService<NorsaNex.Services.IService.ICostumerService>().CreateOrder(new CreateOrder
+        {
+            address = "Узбекистан, Ташкент, Navoiy 5", latitude = "41,3", longitude = "69,2", language = 3,
+            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cola", quantity = 1 } } }
+        });
+        var saved = Render<OrderTypeChoosePage>();
+        Click(saved, ".middle-ordertype .card-shadow", e => e.TextContent.Contains("Navoiy 5"));
+        await saved.InvokeAsync(() => saved.Instance.SearchPlacesCallback(Place));
+        await saved.InvokeAsync(() => saved.Instance.confirmDeliveryPoint());
+        Assert.DoesNotContain("display: grid", saved.Markup);
         Assert.False(Storage.Items.ContainsKey(Models.localStorageKeys.orderDetails));
     }
 

@@ -1,6 +1,7 @@
 using Blazored.LocalStorage;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using System.Collections.Concurrent;
@@ -16,10 +17,24 @@ public static class Backend
     static readonly Lazy<WebApplication> app = new(() =>
     {
         var app = BackendStub.Backend.Create(new[] { "--urls", "http://127.0.0.1:0" }, Clock);
+        app.Use(async (context, next) =>
+        {
+            if (Down != null && context.Request.Path.Value.StartsWith(Down))
+            {
+                Interlocked.Increment(ref refused);
+                context.Response.StatusCode = 503;
+                await context.Response.WriteAsync("Service Unavailable");
+            }
+            else await next();
+        });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
     });
     public static string Url => app.Value.Urls.First() + "/";
+    /// <summary>While set, the requests whose path starts with it get a plain-text 503, as from a gateway whose back end is down.</summary>
+    public static string Down;
+    static int refused;
+    public static int Refused => refused;
     /// <summary>The SMS codes the stand-in made, by phone (it prints them on its console).</summary>
     public static ConcurrentDictionary<string, string> Codes => app.Value.Services.GetRequiredService<BackendStub.Store>().codes;
 }
@@ -59,6 +74,7 @@ public class AppTest : BunitContext
     public AppTest()
     {
         CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+        Backend.Down = null;
         JSInterop.Mode = JSRuntimeMode.Loose;
         var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
