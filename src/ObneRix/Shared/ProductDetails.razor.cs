@@ -406,6 +406,7 @@ namespace ObneRix.Shared
                     }
                     catch (Exception ex)
                     {
+                        if (products != null) products._isFavorite = !addRemoveFavorite.isFavorite;
                     }
                     StateHasChanged();
                 }
