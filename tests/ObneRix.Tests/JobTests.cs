@@ -439,11 +439,7 @@ public class JobTests : AppTest
         none.WaitForAssertion(() => Assert.Contains("Sorry, you don't have any saved addresses yet.", none.Markup), TimeSpan.FromSeconds(10));
 
         var id = Stored<Models.Costumer.customerID>(localStorageKeys.customerID).customerId;
-        await Customers.CreateOrder(new CreateOrder
-        {
-            address = "Узбекистан, Ташкент, Navoiy 5", latitude = "41,3", longitude = "69,2", language = 3,
-            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cola", quantity = 1 } } }
-        });
+        await PlaceOrder(id, "Узбекистан, Ташкент, Navoiy 5");
         var addresses = Render<_Addresses>();
         addresses.WaitForAssertion(() => Assert.Contains("Узбекистан, Ташкент, Navoiy 5", addresses.Markup), TimeSpan.FromSeconds(10));
 
@@ -458,11 +454,7 @@ public class JobTests : AppTest
         var guest = Render<_OrderHistory>();
         guest.WaitForAssertion(() => Assert.Contains("Alas, you haven't ordered anything yet.", guest.Markup), TimeSpan.FromSeconds(10));
         var id = await SignIn("998901120008", "Bekzod");
-        var number = (await Customers.CreateOrder(new CreateOrder
-        {
-            address = "Узбекистан, Ташкент, Chorsu 3", latitude = "41,3", longitude = "69,2", language = 3,
-            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cheeseburger", quantity = 2 } } }
-        })).number;
+        var number = await PlaceOrder(id, "Узбекистан, Ташкент, Chorsu 3", "p-cheeseburger", 2);
 
         var list = Render<_OrderHistory>();
         list.WaitForAssertion(() => Assert.Contains(number.ToString(), list.Markup), TimeSpan.FromSeconds(10));

@@ -1,6 +1,5 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
 using Models.Order;
 using Models.Restoraunts;
 using Newtonsoft.Json;
@@ -189,11 +188,7 @@ public class MapTests : AppTest
 
         Backend.Down = null;
         var id = await SignIn("998901130001", "Dilshod");
-        await Services.GetRequiredService<NorsaNex.Services.IService.ICostumerService>().CreateOrder(new CreateOrder
-        {
-            address = "Узбекистан, Ташкент, Navoiy 5", latitude = "41,3", longitude = "69,2", language = 3,
-            order = new OrderData { customerId = id, orderTypeId = 0, orderItems = new() { new OrderDataItems { productId = "p-cola", quantity = 1 } } }
-        });
+        await PlaceOrder(id, "Узбекистан, Ташкент, Navoiy 5");
         var saved = Render<OrderTypeChoosePage>();
         Click(saved, ".middle-ordertype .card-shadow", e => e.TextContent.Contains("Navoiy 5"));
         await saved.InvokeAsync(() => saved.Instance.SearchPlacesCallback(Place));

@@ -117,4 +117,12 @@ public class AppTest : BunitContext
         Storage.Items[Models.localStorageKeys.customerID] = JsonSerializer.Serialize(new Models.Costumer.customerID { customerId = id });
         return id;
     }
+
+    /// <summary>Places a delivery order through the service, whose address the back end then keeps among the customer's addresses.</summary>
+    public async Task<int?> PlaceOrder(string customerId, string address, string productId = "p-cola", int quantity = 1) =>
+        (await Services.GetRequiredService<NorsaNex.Services.IService.ICostumerService>().CreateOrder(new Models.Order.CreateOrder
+        {
+            address = address, latitude = "41,3", longitude = "69,2", language = 3,
+            order = new Models.Order.OrderData { customerId = customerId, orderTypeId = 0, orderItems = new() { new Models.Order.OrderDataItems { productId = productId, quantity = quantity } } }
+        })).number;
 }
