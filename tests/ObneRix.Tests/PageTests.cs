@@ -13,8 +13,8 @@ using ObneRix.Shared.Layouts;
 
 namespace ObneRix.Tests;
 
-/// <summary>One test a job of jobs.md, through the pages as Program.cs joins them, against the back-end stand-in.</summary>
-public class JobTests : AppTest
+/// <summary>One test a user task, through the pages as Program.cs joins them, against the back-end stand-in.</summary>
+public class PageTests : AppTest
 {
     static readonly OrderDetailsViewModal Chilonzor = new()
     {
@@ -22,7 +22,7 @@ public class JobTests : AppTest
         orderType = 0, deliveryPrice = 10000, regionId = 0, restaurantId = "b-chilonzor"
     };
 
-    public JobTests()
+    public PageTests()
     {
         JSInterop.Setup<Dictionary<string, int>>("getScreenSize").SetResult(new() { ["width"] = 1280, ["height"] = 900 });
     }
