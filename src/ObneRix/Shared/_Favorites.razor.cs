@@ -126,218 +126,218 @@ namespace ObneRix.Shared
     /// Receives the localised page heading once during initialisation.
     /// </summary>
     [Parameter] public Action<string>? title { get; set; }
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // With products still the empty list set in OnInitializedAsync and loading true, only the
         // spinner renders. If products is null, Count is null and the comparison is false, so the
         // else branches decide instead.
         if (loading && products?.Count == 0)
         {
-            __builder.AddMarkupContent(0, "<div style=\"width: 100%;\n            display: flex;\n            justify-content: center;\n            align-items: center;\n            grid-column-start: 1;\n            grid-column-end: 10;\"><img src=\"/assets/gifs/loading_anim.gif\" style=\"object-fit:contain;\"></div>");
+            builder.AddMarkupContent(0, "<div style=\"width: 100%;\n            display: flex;\n            justify-content: center;\n            align-items: center;\n            grid-column-start: 1;\n            grid-column-end: 10;\"><img src=\"/assets/gifs/loading_anim.gif\" style=\"object-fit:contain;\"></div>");
         }
         else if (!_isEmpty)
         {
-            __builder.OpenElement(1, "div");
-            __builder.AddAttribute(2, "class", "main-wrapper-menu-right-product");
-            __builder.OpenElement(4, "div");
-            __builder.AddAttribute(5, "class", "main-div-cart full-width");
+            builder.OpenElement(1, "div");
+            builder.AddAttribute(2, "class", "main-wrapper-menu-right-product");
+            builder.OpenElement(4, "div");
+            builder.AddAttribute(5, "class", "main-div-cart full-width");
             if (products is not null)
             {
                 // Cards are grouped by category id. Products here always have a category, because
                 // GetOrderDetailsFromLocalStorage filters out the ones without.
                 foreach (var item in products.OrderBy(x => x?.category?.id))
                 {
-                    __builder.OpenElement(7, "div");
-                    __builder.AddAttribute(8, "class", "product-container");
-                    __builder.OpenElement(10, "div");
-                    __builder.AddAttribute(11, "class", "heart-icon cursor-pointer");
+                    builder.OpenElement(7, "div");
+                    builder.AddAttribute(8, "class", "product-container");
+                    builder.OpenElement(10, "div");
+                    builder.AddAttribute(11, "class", "heart-icon cursor-pointer");
                     // Every listed product is a favourite, so a click here unmarks it, and
                     // AddToFavorite then removes the card from products.
-                    __builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToFavorite(item.id)));
+                    builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToFavorite(item.id)));
                     if (item._isFavorite)
                     {
-                        __builder.AddMarkupContent(14, "<img src=\"/assets/images/heart_checked.svg\">");
+                        builder.AddMarkupContent(14, "<img src=\"/assets/images/heart_checked.svg\">");
                     }
                     else
                     {
-                        __builder.AddMarkupContent(15, "<img src=\"/assets/images/heart_unchecked.svg\">");
+                        builder.AddMarkupContent(15, "<img src=\"/assets/images/heart_unchecked.svg\">");
                     }
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(16, "\n                        ");
-                    __builder.OpenElement(17, "div");
-                    __builder.AddAttribute(18, "class", "img-div-product");
-                    __builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
-                    __builder.OpenElement(21, "img");
-                    __builder.AddAttribute(22, "class", "img-product");
-                    __builder.AddAttribute(23, "src", item.imageUrl);
-                    __builder.CloseElement();
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(25, "\n                        ");
-                    __builder.OpenElement(26, "div");
-                    __builder.AddAttribute(27, "class", "price-and-pruduct-name");
-                    __builder.OpenElement(29, "span");
-                    __builder.AddAttribute(30, "class", "product-name");
-                    __builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
-                    __builder.AddContent(33, item.nameUpper);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(34, "\n                            ");
-                    __builder.OpenElement(35, "span");
-                    __builder.AddAttribute(36, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
-                    __builder.AddAttribute(37, "class", "product-price");
-                    __builder.AddAttribute(38, "style", "color:#E52D2B;");
-                    __builder.AddContent(40, item.priceStr);
-                    __builder.AddContent(41, " ");
-                    __builder.OpenElement(42, "span");
-                    __builder.AddAttribute(43, "style", "color:black; font-weight:400");
-                    __builder.AddContent(45, localizer?["sum"].Value);
-                    __builder.CloseElement();
-                    __builder.CloseElement();
+                    builder.CloseElement();
+                    builder.AddMarkupContent(16, "\n                        ");
+                    builder.OpenElement(17, "div");
+                    builder.AddAttribute(18, "class", "img-div-product");
+                    builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
+                    builder.OpenElement(21, "img");
+                    builder.AddAttribute(22, "class", "img-product");
+                    builder.AddAttribute(23, "src", item.imageUrl);
+                    builder.CloseElement();
+                    builder.CloseElement();
+                    builder.AddMarkupContent(25, "\n                        ");
+                    builder.OpenElement(26, "div");
+                    builder.AddAttribute(27, "class", "price-and-pruduct-name");
+                    builder.OpenElement(29, "span");
+                    builder.AddAttribute(30, "class", "product-name");
+                    builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
+                    builder.AddContent(33, item.nameUpper);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(34, "\n                            ");
+                    builder.OpenElement(35, "span");
+                    builder.AddAttribute(36, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openProductDetails(item)));
+                    builder.AddAttribute(37, "class", "product-price");
+                    builder.AddAttribute(38, "style", "color:#E52D2B;");
+                    builder.AddContent(40, item.priceStr);
+                    builder.AddContent(41, " ");
+                    builder.OpenElement(42, "span");
+                    builder.AddAttribute(43, "style", "color:black; font-weight:400");
+                    builder.AddContent(45, localizer?["sum"].Value);
+                    builder.CloseElement();
+                    builder.CloseElement();
                     // A card shows the minus/quantity/plus controls only when a cart line for the
                     // product has quantity above zero. Otherwise it shows an inert label if the
                     // branch cannot sell the product, or else the clickable Add button.
                     if (orderItemViewModels?.FirstOrDefault(x => x.productId == item.id) is not null && orderItemViewModels?.FirstOrDefault(x => x?.productId == item?.id)?.quantity > 0)
                     {
-                        __builder.OpenElement(46, "div");
-                        __builder.AddAttribute(47, "class", "col");
-                        __builder.OpenElement(49, "div");
-                        __builder.AddAttribute(50, "class", "actions-add-remove-item");
-                        __builder.OpenElement(52, "div");
-                        __builder.AddAttribute(53, "class", "actions-buttons cursor-pointer");
-                        __builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RemoveOneItemFromCart(item)));
-                        __builder.AddMarkupContent(56, "<span>-</span>");
-                        __builder.CloseElement();
-                        __builder.AddMarkupContent(57, "\n                                        ");
-                        __builder.OpenElement(58, "span");
-                        __builder.AddContent(60, orderItemViewModels?.FirstOrDefault(x => x?.productId == item?.id)?.quantity);
-                        __builder.CloseElement();
-                        __builder.AddMarkupContent(61, "\n                                        ");
-                        __builder.OpenElement(62, "div");
-                        __builder.AddAttribute(63, "class", "actions-buttons cursor-pointer");
-                        __builder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddOneItemFromCart(item)));
-                        __builder.AddMarkupContent(66, "<span>+</span>");
-                        __builder.CloseElement();
-                        __builder.CloseElement();
-                        __builder.CloseElement();
+                        builder.OpenElement(46, "div");
+                        builder.AddAttribute(47, "class", "col");
+                        builder.OpenElement(49, "div");
+                        builder.AddAttribute(50, "class", "actions-add-remove-item");
+                        builder.OpenElement(52, "div");
+                        builder.AddAttribute(53, "class", "actions-buttons cursor-pointer");
+                        builder.AddAttribute(54, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RemoveOneItemFromCart(item)));
+                        builder.AddMarkupContent(56, "<span>-</span>");
+                        builder.CloseElement();
+                        builder.AddMarkupContent(57, "\n                                        ");
+                        builder.OpenElement(58, "span");
+                        builder.AddContent(60, orderItemViewModels?.FirstOrDefault(x => x?.productId == item?.id)?.quantity);
+                        builder.CloseElement();
+                        builder.AddMarkupContent(61, "\n                                        ");
+                        builder.OpenElement(62, "div");
+                        builder.AddAttribute(63, "class", "actions-buttons cursor-pointer");
+                        builder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddOneItemFromCart(item)));
+                        builder.AddMarkupContent(66, "<span>+</span>");
+                        builder.CloseElement();
+                        builder.CloseElement();
+                        builder.CloseElement();
                     }
                     else if (item.notOrderable)
                     {
                         // Same localised Add text as the button, but with no click handler, so
                         // nothing can be added.
-                        __builder.OpenElement(67, "div");
-                        __builder.AddAttribute(68, "class", "notOrderAble");
-                        __builder.AddContent(70, localizer?["Add"].Value);
-                        __builder.CloseElement();
+                        builder.OpenElement(67, "div");
+                        builder.AddAttribute(68, "class", "notOrderAble");
+                        builder.AddContent(70, localizer?["Add"].Value);
+                        builder.CloseElement();
                     }
                     else
                     {
-                        __builder.OpenElement(71, "div");
-                        __builder.AddAttribute(72, "class", "price-div cursor-pointer");
-                        __builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToCart(item)));
-                        __builder.AddContent(75, localizer?["Add"].Value);
-                        __builder.CloseElement();
+                        builder.OpenElement(71, "div");
+                        builder.AddAttribute(72, "class", "price-div cursor-pointer");
+                        builder.AddAttribute(73, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToCart(item)));
+                        builder.AddContent(75, localizer?["Add"].Value);
+                        builder.CloseElement();
                     }
-                    __builder.CloseElement();
-                    __builder.CloseElement();
+                    builder.CloseElement();
+                    builder.CloseElement();
                 }
             }
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
         }
         else
         {
-            __builder.OpenComponent<_EmptyFavList>(76);
-            __builder.CloseComponent();
+            builder.OpenComponent<_EmptyFavList>(76);
+            builder.CloseComponent();
         }
         // The overlay markup is always rendered and only its display style changes. It therefore
         // holds the last opened product, or empty fields before any is opened.
-        __builder.OpenElement(77, "div");
-        __builder.AddAttribute(78, "class", "modal-background space-padding ");
-        __builder.AddAttribute(79, "style", "display: " + _productDetails);
-        __builder.OpenElement(81, "div");
-        __builder.AddAttribute(82, "class", "modal-map");
-        __builder.AddMarkupContent(84, "<div></div>\n        ");
-        __builder.OpenElement(85, "div");
-        __builder.AddAttribute(86, "class", "modal-header");
-        __builder.OpenElement(88, "span");
-        __builder.AddAttribute(89, "style", "font-weight:700; font-size:24px;");
-        __builder.AddContent(91, productTitle);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(92, "\n            ");
-        __builder.OpenElement(93, "span");
-        __builder.AddAttribute(94, "style", "font-size:32px;");
-        __builder.AddAttribute(95, "class", "cursor-pointer");
+        builder.OpenElement(77, "div");
+        builder.AddAttribute(78, "class", "modal-background space-padding ");
+        builder.AddAttribute(79, "style", "display: " + _productDetails);
+        builder.OpenElement(81, "div");
+        builder.AddAttribute(82, "class", "modal-map");
+        builder.AddMarkupContent(84, "<div></div>\n        ");
+        builder.OpenElement(85, "div");
+        builder.AddAttribute(86, "class", "modal-header");
+        builder.OpenElement(88, "span");
+        builder.AddAttribute(89, "style", "font-weight:700; font-size:24px;");
+        builder.AddContent(91, productTitle);
+        builder.CloseElement();
+        builder.AddMarkupContent(92, "\n            ");
+        builder.OpenElement(93, "span");
+        builder.AddAttribute(94, "style", "font-size:32px;");
+        builder.AddAttribute(95, "class", "cursor-pointer");
         // Only hides the overlay. The product fields and cart state stay unchanged.
-        __builder.AddAttribute(96, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseProductDetailsModal));
-        __builder.AddAttribute(97, "aria-hidden", "true");
-        __builder.AddContent(99, "×");
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(100, "\n        ");
-        __builder.OpenElement(101, "div");
-        __builder.AddAttribute(102, "class", "modal-map-content full-width");
-        __builder.OpenElement(104, "div");
-        __builder.AddAttribute(105, "style", "width:100%; ");
-        __builder.OpenElement(107, "img");
-        __builder.AddAttribute(108, "style", "width:100%; height:100%; object-fit:cover;");
-        __builder.AddAttribute(109, "src", productImg);
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(111, "\n            ");
-        __builder.OpenElement(112, "div");
-        __builder.AddAttribute(113, "style", "width:100%;  display:flex; flex-direction:column; position:relative;");
-        __builder.OpenElement(115, "div");
-        __builder.AddAttribute(116, "style", "display:flex; flex-direction:row; row-gap:36px; justify-content:space-between;");
-        __builder.OpenElement(118, "span");
-        __builder.AddAttribute(119, "style", "font-size:24px; font-weight:700;");
-        __builder.AddContent(121, productName);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(122, "\n                    ");
-        __builder.OpenElement(123, "span");
-        __builder.AddAttribute(124, "class", "cursor-pointer");
+        builder.AddAttribute(96, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseProductDetailsModal));
+        builder.AddAttribute(97, "aria-hidden", "true");
+        builder.AddContent(99, "×");
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(100, "\n        ");
+        builder.OpenElement(101, "div");
+        builder.AddAttribute(102, "class", "modal-map-content full-width");
+        builder.OpenElement(104, "div");
+        builder.AddAttribute(105, "style", "width:100%; ");
+        builder.OpenElement(107, "img");
+        builder.AddAttribute(108, "style", "width:100%; height:100%; object-fit:cover;");
+        builder.AddAttribute(109, "src", productImg);
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(111, "\n            ");
+        builder.OpenElement(112, "div");
+        builder.AddAttribute(113, "style", "width:100%;  display:flex; flex-direction:column; position:relative;");
+        builder.OpenElement(115, "div");
+        builder.AddAttribute(116, "style", "display:flex; flex-direction:row; row-gap:36px; justify-content:space-between;");
+        builder.OpenElement(118, "span");
+        builder.AddAttribute(119, "style", "font-size:24px; font-weight:700;");
+        builder.AddContent(121, productName);
+        builder.CloseElement();
+        builder.AddMarkupContent(122, "\n                    ");
+        builder.OpenElement(123, "span");
+        builder.AddAttribute(124, "class", "cursor-pointer");
         // Toggles the overlay product's favourite flag. Once unfavourited, the product leaves
         // products, so the lookup below finds nothing and the heart renders unchecked.
-        __builder.AddAttribute(125, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToFavorite(productID!)));
+        builder.AddAttribute(125, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToFavorite(productID!)));
         if (productID is not null && products?.FirstOrDefault(x => x?.id == productID)?._isFavorite == true)
         {
-            __builder.AddMarkupContent(127, "<img src=\"/assets/images/heart_checked.svg\">");
+            builder.AddMarkupContent(127, "<img src=\"/assets/images/heart_checked.svg\">");
         }
         else
         {
-            __builder.AddMarkupContent(128, "<img src=\"/assets/images/heart_unchecked.svg\">");
+            builder.AddMarkupContent(128, "<img src=\"/assets/images/heart_unchecked.svg\">");
         }
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(129, "\n                ");
-        __builder.OpenElement(130, "span");
-        __builder.AddAttribute(131, "style", "font-size:24px; color:#9F9F9F; font-weight:400");
-        __builder.AddContent(133, productDescription);
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(129, "\n                ");
+        builder.OpenElement(130, "span");
+        builder.AddAttribute(131, "style", "font-size:24px; color:#9F9F9F; font-weight:400");
+        builder.AddContent(133, productDescription);
+        builder.CloseElement();
         // Same three-way choice as on the cards, but keyed by productID and using the overlay's
         // copied notOrderable flag.
         if (productID is not null && orderItemViewModels?.FirstOrDefault(x => x.productId == productID) is not null && orderItemViewModels?.FirstOrDefault(x => x?.productId == productID)?.quantity > 0)
         {
-            __builder.OpenElement(134, "div");
-            __builder.AddAttribute(135, "class", "col full-width");
-            __builder.AddAttribute(136, "style", "align-self:flex-end; position:absolute; bottom:0;");
-            __builder.OpenElement(138, "div");
-            __builder.AddAttribute(139, "class", "actions-add-remove-item");
-            __builder.OpenElement(141, "div");
-            __builder.AddAttribute(142, "class", "actions-buttons cursor-pointer");
-            __builder.AddAttribute(143, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RemoveOneItemFromCartUsingModal(productID)));
-            __builder.AddMarkupContent(145, "<span>-</span>");
-            __builder.CloseElement();
-            __builder.AddMarkupContent(146, "\n                            ");
-            __builder.OpenElement(147, "span");
-            __builder.AddContent(149, orderItemViewModels?.FirstOrDefault(x => x?.productId == productID)?.quantity);
-            __builder.CloseElement();
-            __builder.AddMarkupContent(150, "\n                            ");
-            __builder.OpenElement(151, "div");
-            __builder.AddAttribute(152, "class", "actions-buttons cursor-pointer");
-            __builder.AddAttribute(153, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddOneItemFromCartUsingModal(productID)));
-            __builder.AddMarkupContent(155, "<span>+</span>");
-            __builder.CloseElement();
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(134, "div");
+            builder.AddAttribute(135, "class", "col full-width");
+            builder.AddAttribute(136, "style", "align-self:flex-end; position:absolute; bottom:0;");
+            builder.OpenElement(138, "div");
+            builder.AddAttribute(139, "class", "actions-add-remove-item");
+            builder.OpenElement(141, "div");
+            builder.AddAttribute(142, "class", "actions-buttons cursor-pointer");
+            builder.AddAttribute(143, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RemoveOneItemFromCartUsingModal(productID)));
+            builder.AddMarkupContent(145, "<span>-</span>");
+            builder.CloseElement();
+            builder.AddMarkupContent(146, "\n                            ");
+            builder.OpenElement(147, "span");
+            builder.AddContent(149, orderItemViewModels?.FirstOrDefault(x => x?.productId == productID)?.quantity);
+            builder.CloseElement();
+            builder.AddMarkupContent(150, "\n                            ");
+            builder.OpenElement(151, "div");
+            builder.AddAttribute(152, "class", "actions-buttons cursor-pointer");
+            builder.AddAttribute(153, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddOneItemFromCartUsingModal(productID)));
+            builder.AddMarkupContent(155, "<span>+</span>");
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.CloseElement();
         }
         else if (!string.IsNullOrEmpty(productID))
         {
@@ -345,26 +345,26 @@ namespace ObneRix.Shared
             // button at all.
             if (notOrderable)
             {
-                __builder.OpenElement(156, "div");
-                __builder.AddAttribute(157, "class", "notOrderAble");
-                __builder.AddContent(159, localizer?["Add"].Value);
-                __builder.CloseElement();
+                builder.OpenElement(156, "div");
+                builder.AddAttribute(157, "class", "notOrderAble");
+                builder.AddContent(159, localizer?["Add"].Value);
+                builder.CloseElement();
             }
             else
             {
-                __builder.OpenElement(160, "div");
-                __builder.AddAttribute(161, "class", "red-button full-width");
-                __builder.AddAttribute(162, "style", "align-self:flex-end; position:absolute; bottom:0; height:50px;");
-                __builder.AddAttribute(163, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToCartUsingModal(productID)));
-                __builder.AddContent(165, localizer?["Add"].Value);
-                __builder.CloseElement();
+                builder.OpenElement(160, "div");
+                builder.AddAttribute(161, "class", "red-button full-width");
+                builder.AddAttribute(162, "style", "align-self:flex-end; position:absolute; bottom:0; height:50px;");
+                builder.AddAttribute(163, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => AddToCartUsingModal(productID)));
+                builder.AddContent(165, localizer?["Add"].Value);
+                builder.CloseElement();
             }
         }
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.CloseElement();
-        _infoModal.ShowError(__builder, 166, localizer["Information"], error);
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.CloseElement();
+        _infoModal.ShowError(builder, 166, localizer["Information"], error);
     }
     protected override async Task OnInitializedAsync()
     {

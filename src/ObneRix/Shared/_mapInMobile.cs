@@ -1,4 +1,3 @@
-#pragma warning disable 1591
 
 namespace ObneRix.Shared
 {
@@ -9,6 +8,7 @@ namespace ObneRix.Shared
 	using System.Net.Http.Json;
 	using System.Threading.Tasks;
 	using Microsoft.AspNetCore.Components;
+	using Microsoft.AspNetCore.Components.Rendering;
 	using Microsoft.AspNetCore.Components.Forms;
 	using Microsoft.AspNetCore.Components.Routing;
 	using Microsoft.AspNetCore.Components.Web;
@@ -35,183 +35,180 @@ namespace ObneRix.Shared
 	using System.Runtime.InteropServices.JavaScript;
 	using Models.Regions;
 
-#nullable restore
-	[global::Microsoft.AspNetCore.Components.Layout(typeof(global::ObneRix.Shared.Layouts.MobileLayoutNoAppBar))]
-	[global::Microsoft.AspNetCore.Components.RouteAttribute("/mobileMap")]
-	[global::Microsoft.AspNetCore.Components.RouteAttribute("/mobileMap/{redirectUrl}")]
-	public class _mapInMobile : global::Microsoft.AspNetCore.Components.ComponentBase
+	[Layout(typeof(Layouts.MobileLayoutNoAppBar))]
+	[Route("/mobileMap")]
+	[Route("/mobileMap/{redirectUrl}")]
+	public class _mapInMobile : ComponentBase
 	{
 		private const string cssScope = "b-roclwp58ag";
 
-		#pragma warning disable 1998
-		protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
 			void inputGroup(int region, string inputId, bool disabled, string type, Action<ChangeEventArgs> check, string label)
 			{
-				__builder.OpenRegion(region);
-				__builder.OpenElement(0, "div");
-				__builder.AddAttribute(1, "class", "group");
-				__builder.AddAttribute(2, cssScope);
-				__builder.OpenElement(3, "input");
+				builder.OpenRegion(region);
+				builder.OpenElement(0, "div");
+				builder.AddAttribute(1, "class", "group");
+				builder.AddAttribute(2, cssScope);
+				builder.OpenElement(3, "input");
 				if (inputId is not null)
 				{
-					__builder.AddAttribute(4, "id", inputId);
+					builder.AddAttribute(4, "id", inputId);
 				}
-				__builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
-				__builder.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
-				__builder.AddAttribute(7, "disabled", disabled);
-				__builder.AddAttribute(8, "required", "");
-				__builder.AddAttribute(9, "type", type);
-				__builder.AddAttribute(10, "class", "input");
-				__builder.AddAttribute(11, cssScope);
-				__builder.CloseElement();
+				builder.AddAttribute(5, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
+				builder.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, check));
+				builder.AddAttribute(7, "disabled", disabled);
+				builder.AddAttribute(8, "required", "");
+				builder.AddAttribute(9, "type", type);
+				builder.AddAttribute(10, "class", "input");
+				builder.AddAttribute(11, cssScope);
+				builder.CloseElement();
 				if (label is not null)
 				{
-					__builder.AddMarkupContent(12, "\n");
-					__builder.OpenElement(13, "label");
-					__builder.AddAttribute(14, cssScope);
-					__builder.AddContent(15, label);
-					__builder.CloseElement();
+					builder.AddMarkupContent(12, "\n");
+					builder.OpenElement(13, "label");
+					builder.AddAttribute(14, cssScope);
+					builder.AddContent(15, label);
+					builder.CloseElement();
 				}
-				__builder.CloseElement();
-				__builder.CloseRegion();
+				builder.CloseElement();
+				builder.CloseRegion();
 			}
 
-			__builder.AddMarkupContent(0, "<div id=\"yandexMapMobile\" style=\"height:100%; width:inherit;\" b-roclwp58ag></div>\n\n");
+			builder.AddMarkupContent(0, "<div id=\"yandexMapMobile\" style=\"height:100%; width:inherit;\" b-roclwp58ag></div>\n\n");
 
 			// Delivery point form
-			__builder.OpenElement(1, "div");
-			__builder.AddAttribute(2, "id", "locationConfirmModal");
-			__builder.AddAttribute(3, "class", "confirm-location-modal");
-			__builder.AddAttribute(4, "style", "z-index:2");
-			__builder.AddAttribute(5, cssScope);
+			builder.OpenElement(1, "div");
+			builder.AddAttribute(2, "id", "locationConfirmModal");
+			builder.AddAttribute(3, "class", "confirm-location-modal");
+			builder.AddAttribute(4, "style", "z-index:2");
+			builder.AddAttribute(5, cssScope);
 
-			__builder.OpenElement(6, "div");
-			__builder.AddAttribute(7, cssScope);
-			__builder.OpenElement(8, "span");
-			__builder.AddAttribute(9, "style", "font-size:16px; font-weight:700; padding-bottom:25px;");
-			__builder.AddAttribute(10, cssScope);
-			__builder.AddContent(11, (string)localizer["Delivery address"]);
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(12, "\n");
+			builder.OpenElement(6, "div");
+			builder.AddAttribute(7, cssScope);
+			builder.OpenElement(8, "span");
+			builder.AddAttribute(9, "style", "font-size:16px; font-weight:700; padding-bottom:25px;");
+			builder.AddAttribute(10, cssScope);
+			builder.AddContent(11, (string)localizer["Delivery address"]);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(12, "\n");
 
 			inputGroup(13, "addressInputMobile", true, "text", addressCheck, null);
-			__builder.AddMarkupContent(14, "\n");
+			builder.AddMarkupContent(14, "\n");
 
-			__builder.OpenElement(15, "div");
-			__builder.AddAttribute(16, "style", "display:grid; grid-template-columns:1fr 1fr 1fr; column-gap:15px;");
-			__builder.AddAttribute(17, cssScope);
+			builder.OpenElement(15, "div");
+			builder.AddAttribute(16, "style", "display:grid; grid-template-columns:1fr 1fr 1fr; column-gap:15px;");
+			builder.AddAttribute(17, cssScope);
 			inputGroup(18, null, false, "number", apratmantCheck, (string)localizer["Entrance"]);
-			__builder.AddMarkupContent(19, "\n");
+			builder.AddMarkupContent(19, "\n");
 			inputGroup(20, null, false, "number", floorCheck, (string)localizer["Floor"]);
-			__builder.AddMarkupContent(21, "\n");
+			builder.AddMarkupContent(21, "\n");
 			inputGroup(22, null, false, "number", roomCheck, (string)localizer["Apartment"]);
-			__builder.CloseElement();
-			__builder.AddMarkupContent(23, "\n");
+			builder.CloseElement();
+			builder.AddMarkupContent(23, "\n");
 
-			__builder.OpenElement(24, "div");
-			__builder.AddAttribute(25, "style", "display:flex; flex-direction:column; padding-bottom:80px;");
-			__builder.AddAttribute(26, cssScope);
+			builder.OpenElement(24, "div");
+			builder.AddAttribute(25, "style", "display:flex; flex-direction:column; padding-bottom:80px;");
+			builder.AddAttribute(26, cssScope);
 			inputGroup(27, null, false, "text", commentCheck, (string)localizer["Delivery comment"]);
-			__builder.CloseElement();
-			__builder.AddMarkupContent(28, "\n");
+			builder.CloseElement();
+			builder.AddMarkupContent(28, "\n");
 
-			__builder.OpenElement(29, "button");
-			__builder.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConfirmDeliveryPoint));
-			__builder.AddAttribute(31, "class", "red-button full-width");
-			__builder.AddAttribute(32, "style", "background-color:" + (confirmAble ? "#E52D2B;" : "#9F9F9F;"));
-			__builder.AddAttribute(33, cssScope);
-			__builder.AddContent(34, (string)localizer["ConfirmLocation"]);
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(35, "\n\n");
+			builder.OpenElement(29, "button");
+			builder.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ConfirmDeliveryPoint));
+			builder.AddAttribute(31, "class", "red-button full-width");
+			builder.AddAttribute(32, "style", "background-color:" + (confirmAble ? "#E52D2B;" : "#9F9F9F;"));
+			builder.AddAttribute(33, cssScope);
+			builder.AddContent(34, (string)localizer["ConfirmLocation"]);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(35, "\n\n");
 
 			// Location error modal
-			__builder.OpenElement(36, "div");
-			__builder.AddAttribute(37, "class", "modal-background space-padding ");
-			__builder.AddAttribute(38, "style", "display: " + infoModal + "; z-index:2;");
-			__builder.AddAttribute(39, cssScope);
-			__builder.OpenElement(40, "div");
-			__builder.AddAttribute(41, "class", "modal-reg");
-			__builder.AddAttribute(42, cssScope);
+			builder.OpenElement(36, "div");
+			builder.AddAttribute(37, "class", "modal-background space-padding ");
+			builder.AddAttribute(38, "style", "display: " + infoModal + "; z-index:2;");
+			builder.AddAttribute(39, cssScope);
+			builder.OpenElement(40, "div");
+			builder.AddAttribute(41, "class", "modal-reg");
+			builder.AddAttribute(42, cssScope);
 
-			__builder.OpenElement(43, "div");
-			__builder.AddAttribute(44, "class", "modal-header");
-			__builder.AddAttribute(45, cssScope);
-			__builder.OpenElement(46, "span");
-			__builder.AddAttribute(47, "style", "font-weight:700; font-size:18px;");
-			__builder.AddAttribute(48, cssScope);
-			__builder.AddContent(49, (string)localizer["Information"]);
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(50, "\n");
+			builder.OpenElement(43, "div");
+			builder.AddAttribute(44, "class", "modal-header");
+			builder.AddAttribute(45, cssScope);
+			builder.OpenElement(46, "span");
+			builder.AddAttribute(47, "style", "font-weight:700; font-size:18px;");
+			builder.AddAttribute(48, cssScope);
+			builder.AddContent(49, (string)localizer["Information"]);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(50, "\n");
 
-			__builder.OpenElement(51, "div");
-			__builder.AddAttribute(52, "style", "width:100%; padding:1rem;");
-			__builder.AddAttribute(53, cssScope);
-			__builder.OpenElement(54, "span");
-			__builder.AddAttribute(55, "style", "font-size:16px");
-			__builder.AddAttribute(56, cssScope);
-			__builder.AddContent(57, error?.error);
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(58, "\n");
+			builder.OpenElement(51, "div");
+			builder.AddAttribute(52, "style", "width:100%; padding:1rem;");
+			builder.AddAttribute(53, cssScope);
+			builder.OpenElement(54, "span");
+			builder.AddAttribute(55, "style", "font-size:16px");
+			builder.AddAttribute(56, cssScope);
+			builder.AddContent(57, error?.error);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(58, "\n");
 
-			__builder.OpenElement(59, "div");
-			__builder.AddAttribute(60, "class", "modal-footer");
-			__builder.AddAttribute(61, "style", "padding:0px; margin:0px; display:flex; flex-direction:row;");
-			__builder.AddAttribute(62, cssScope);
-			__builder.OpenElement(63, "div");
-			__builder.AddAttribute(64, "style", "padding:0.9rem");
-			__builder.AddAttribute(65, "class", "full-width");
-			__builder.AddAttribute(66, cssScope);
-			__builder.OpenElement(67, "button");
-			__builder.AddAttribute(68, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, unSelectClearDeliveryPoint));
-			__builder.AddAttribute(69, "style", "background-color:#E52D2B; cursor: pointer");
-			__builder.AddAttribute(70, "class", "red-button full-width card-shadow");
-			__builder.AddAttribute(71, cssScope);
-			__builder.AddContent(72, (string)localizer["Ok"]);
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.CloseElement();
+			builder.OpenElement(59, "div");
+			builder.AddAttribute(60, "class", "modal-footer");
+			builder.AddAttribute(61, "style", "padding:0px; margin:0px; display:flex; flex-direction:row;");
+			builder.AddAttribute(62, cssScope);
+			builder.OpenElement(63, "div");
+			builder.AddAttribute(64, "style", "padding:0.9rem");
+			builder.AddAttribute(65, "class", "full-width");
+			builder.AddAttribute(66, cssScope);
+			builder.OpenElement(67, "button");
+			builder.AddAttribute(68, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, unSelectClearDeliveryPoint));
+			builder.AddAttribute(69, "style", "background-color:#E52D2B; cursor: pointer");
+			builder.AddAttribute(70, "class", "red-button full-width card-shadow");
+			builder.AddAttribute(71, cssScope);
+			builder.AddContent(72, (string)localizer["Ok"]);
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.CloseElement();
 
-			__builder.CloseElement();
-			__builder.CloseElement();
-			__builder.AddMarkupContent(73, "\n\n");
+			builder.CloseElement();
+			builder.CloseElement();
+			builder.AddMarkupContent(73, "\n\n");
 
-			__builder.OpenComponent<_infoModal>(74);
-			__builder.AddAttribute(75, "title", (string)localizer["Information"]);
-			__builder.AddAttribute(76, "content", error?.error);
-			__builder.AddAttribute(77, "buttonOkContent", "Ok");
-			__builder.AddAttribute(78, "display", infoModalGlobal);
-			__builder.AddAttribute(79, "method", (Action)closeInfoModal);
-			__builder.CloseComponent();
-			__builder.AddMarkupContent(80, "\n\n");
+			builder.OpenComponent<_infoModal>(74);
+			builder.AddAttribute(75, "title", (string)localizer["Information"]);
+			builder.AddAttribute(76, "content", error?.error);
+			builder.AddAttribute(77, "buttonOkContent", "Ok");
+			builder.AddAttribute(78, "display", infoModalGlobal);
+			builder.AddAttribute(79, "method", (Action)closeInfoModal);
+			builder.CloseComponent();
+			builder.AddMarkupContent(80, "\n\n");
 
-			__builder.OpenComponent<_infoModal>(81);
-			__builder.AddAttribute(82, "title", (string)localizer["Information"]);
-			__builder.AddAttribute(83, "content", error?.error);
-			__builder.AddAttribute(84, "display", regionErrorModal);
-			__builder.AddAttribute(85, "cancelButtonContent", (string)localizer["No"]);
-			__builder.AddAttribute(86, "buttonOkContent", (string)localizer["Yes"]);
-			__builder.AddAttribute(87, "isCancelVisible", true);
-			__builder.AddAttribute(88, "cancelMethod", (Action)closeRegionInfoModal);
-			__builder.AddAttribute(89, "method", (Action)changeUserRegion);
-			__builder.CloseComponent();
-			__builder.AddMarkupContent(90, "\n\n");
+			builder.OpenComponent<_infoModal>(81);
+			builder.AddAttribute(82, "title", (string)localizer["Information"]);
+			builder.AddAttribute(83, "content", error?.error);
+			builder.AddAttribute(84, "display", regionErrorModal);
+			builder.AddAttribute(85, "cancelButtonContent", (string)localizer["No"]);
+			builder.AddAttribute(86, "buttonOkContent", (string)localizer["Yes"]);
+			builder.AddAttribute(87, "isCancelVisible", true);
+			builder.AddAttribute(88, "cancelMethod", (Action)closeRegionInfoModal);
+			builder.AddAttribute(89, "method", (Action)changeUserRegion);
+			builder.CloseComponent();
+			builder.AddMarkupContent(90, "\n\n");
 
-			__builder.OpenComponent<ComonPages._zoomContollerButtons>(91);
-			__builder.CloseComponent();
+			builder.OpenComponent<ComonPages._zoomContollerButtons>(91);
+			builder.CloseComponent();
 		}
-		#pragma warning restore 1998
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private IJSRuntime jSRuntime { get; set; }
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private IMenuService menuService { get; set; }
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private ILocalStorageService localStorageService { get; set; }
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private ICostumerService costumerService { get; set; }
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private NavigationManager navigationManager { get; set; }
-		[global::Microsoft.AspNetCore.Components.InjectAttribute] private CommonMethodService commonMethodService { get; set; }
-		[global::Microsoft.AspNetCore.Components.Parameter] public string redirectUrl { get; set; }
+		[Inject] private IJSRuntime jSRuntime { get; set; }
+		[Inject] private IMenuService menuService { get; set; }
+		[Inject] private ILocalStorageService localStorageService { get; set; }
+		[Inject] private ICostumerService costumerService { get; set; }
+		[Inject] private NavigationManager navigationManager { get; set; }
+		[Inject] private CommonMethodService commonMethodService { get; set; }
+		[Parameter] public string redirectUrl { get; set; }
 		protected override async Task OnAfterRenderAsync(bool firstRender)
 		{
 			if (firstRender && jSRuntime is not null)
@@ -549,4 +546,3 @@ namespace ObneRix.Shared
 
     }
 }
-#pragma warning restore 1591
