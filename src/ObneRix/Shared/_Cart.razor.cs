@@ -180,7 +180,7 @@ namespace ObneRix.Shared
                         orderDetailsView = JsonConvert.DeserializeObject<OrderDetailsViewModal>(orderDetails);
                         if (orderDetailsView!=null && commonMethodService!=null)
                         {
-                            isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == 200 ? true : false;
+                            isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == (int)OrderType.PickUp ? true : false;
                             var tuppleForLanguage = await commonMethodService.getCustomerId();
                             var userLanguage = tuppleForLanguage.customerId;
                             var regionIdForMenuRequest = regionData?.RegionId ?? 0;
@@ -604,7 +604,7 @@ namespace ObneRix.Shared
                     {
                         await localStorageService.RemoveItemAsync(localStorageKeys.orderDetails);
                         await localStorageService.RemoveItemAsync(localStorageKeys.CartItems);
-                        isDelivery = createOrder?.order?.orderTypeId == 0;
+                        isDelivery = createOrder?.order?.orderTypeId == (int)OrderType.Delivery;
                         isCash = createOrder?.paymentTypeId == 0;
                         deliveryOrPreparationTime = CalculateDeliveryOrPreparationTime();
                         orderNumber = responseCreateOrder.number;

@@ -26,7 +26,7 @@ public class _EmptyCart : ComponentBase
         builder.AddAttribute(8, "class", "text-empty-cart");
         builder.AddAttribute(9, "style", "font-weight:400; font-family:'LightHelvet';");
         builder.AddAttribute(10, Scope);
-        builder.AddContent(11, (string)localizer["Your cart is empty :("]);
+        builder.AddContent(11, localizer["Your cart is empty :("]);
         builder.CloseElement();
 
         builder.AddMarkupContent(12, "\n        ");
@@ -43,7 +43,7 @@ public class _EmptyCart : ComponentBase
         builder.AddAttribute(19, "class", "red-button full-width");
         builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => openHome()));
         builder.AddAttribute(21, Scope);
-        builder.AddContent(22, (string)localizer["Start order"]);
+        builder.AddContent(22, localizer["Start order"]);
         builder.CloseElement();
 
         builder.CloseElement();

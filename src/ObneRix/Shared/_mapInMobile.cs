@@ -89,7 +89,7 @@ namespace ObneRix.Shared
 			builder.OpenElement(8, "span");
 			builder.AddAttribute(9, "style", "font-size:16px; font-weight:700; padding-bottom:25px;");
 			builder.AddAttribute(10, cssScope);
-			builder.AddContent(11, (string)localizer["Delivery address"]);
+			builder.AddContent(11, localizer["Delivery address"]);
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.AddMarkupContent(12, "\n");
@@ -100,18 +100,18 @@ namespace ObneRix.Shared
 			builder.OpenElement(15, "div");
 			builder.AddAttribute(16, "style", "display:grid; grid-template-columns:1fr 1fr 1fr; column-gap:15px;");
 			builder.AddAttribute(17, cssScope);
-			inputGroup(18, null, false, "number", apratmantCheck, (string)localizer["Entrance"]);
+			inputGroup(18, null, false, "number", apratmantCheck, localizer["Entrance"]);
 			builder.AddMarkupContent(19, "\n");
-			inputGroup(20, null, false, "number", floorCheck, (string)localizer["Floor"]);
+			inputGroup(20, null, false, "number", floorCheck, localizer["Floor"]);
 			builder.AddMarkupContent(21, "\n");
-			inputGroup(22, null, false, "number", roomCheck, (string)localizer["Apartment"]);
+			inputGroup(22, null, false, "number", roomCheck, localizer["Apartment"]);
 			builder.CloseElement();
 			builder.AddMarkupContent(23, "\n");
 
 			builder.OpenElement(24, "div");
 			builder.AddAttribute(25, "style", "display:flex; flex-direction:column; padding-bottom:80px;");
 			builder.AddAttribute(26, cssScope);
-			inputGroup(27, null, false, "text", commentCheck, (string)localizer["Delivery comment"]);
+			inputGroup(27, null, false, "text", commentCheck, localizer["Delivery comment"]);
 			builder.CloseElement();
 			builder.AddMarkupContent(28, "\n");
 
@@ -120,7 +120,7 @@ namespace ObneRix.Shared
 			builder.AddAttribute(31, "class", "red-button full-width");
 			builder.AddAttribute(32, "style", "background-color:" + (confirmAble ? "#E52D2B;" : "#9F9F9F;"));
 			builder.AddAttribute(33, cssScope);
-			builder.AddContent(34, (string)localizer["ConfirmLocation"]);
+			builder.AddContent(34, localizer["ConfirmLocation"]);
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.AddMarkupContent(35, "\n\n");
@@ -140,7 +140,7 @@ namespace ObneRix.Shared
 			builder.OpenElement(46, "span");
 			builder.AddAttribute(47, "style", "font-weight:700; font-size:18px;");
 			builder.AddAttribute(48, cssScope);
-			builder.AddContent(49, (string)localizer["Information"]);
+			builder.AddContent(49, localizer["Information"]);
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.AddMarkupContent(50, "\n");
@@ -169,7 +169,7 @@ namespace ObneRix.Shared
 			builder.AddAttribute(69, "style", "background-color:#E52D2B; cursor: pointer");
 			builder.AddAttribute(70, "class", "red-button full-width card-shadow");
 			builder.AddAttribute(71, cssScope);
-			builder.AddContent(72, (string)localizer["Ok"]);
+			builder.AddContent(72, localizer["Ok"]);
 			builder.CloseElement();
 			builder.CloseElement();
 			builder.CloseElement();
@@ -179,7 +179,7 @@ namespace ObneRix.Shared
 			builder.AddMarkupContent(73, "\n\n");
 
 			builder.OpenComponent<_infoModal>(74);
-			builder.AddAttribute(75, "title", (string)localizer["Information"]);
+			builder.AddAttribute(75, "title", localizer["Information"]);
 			builder.AddAttribute(76, "content", error?.error);
 			builder.AddAttribute(77, "buttonOkContent", "Ok");
 			builder.AddAttribute(78, "display", infoModalGlobal);
@@ -188,11 +188,11 @@ namespace ObneRix.Shared
 			builder.AddMarkupContent(80, "\n\n");
 
 			builder.OpenComponent<_infoModal>(81);
-			builder.AddAttribute(82, "title", (string)localizer["Information"]);
+			builder.AddAttribute(82, "title", localizer["Information"]);
 			builder.AddAttribute(83, "content", error?.error);
 			builder.AddAttribute(84, "display", regionErrorModal);
-			builder.AddAttribute(85, "cancelButtonContent", (string)localizer["No"]);
-			builder.AddAttribute(86, "buttonOkContent", (string)localizer["Yes"]);
+			builder.AddAttribute(85, "cancelButtonContent", localizer["No"]);
+			builder.AddAttribute(86, "buttonOkContent", localizer["Yes"]);
 			builder.AddAttribute(87, "isCancelVisible", true);
 			builder.AddAttribute(88, "cancelMethod", (Action)closeRegionInfoModal);
 			builder.AddAttribute(89, "method", (Action)changeUserRegion);
@@ -349,7 +349,7 @@ namespace ObneRix.Shared
 
 						if (orderDetailsView is not null && menuModel is not null)
 						{
-							orderDetailsView.orderType = 0;
+							orderDetailsView.orderType = (int)OrderType.Delivery;
 							orderDetailsView._isConfirmed = true;
 							orderDetailsView.deliveryDuration = menuModel.deliveryDuration;
 							orderDetailsView.deliveryPrice = menuModel.priceOfDelivery;

@@ -161,7 +161,7 @@ public class _mapInMobileRestourants : ComponentBase
                 address = restaurants?.address,
                 latitude = restaurants?.latitude,
                 longitude = restaurants?.longitude,
-                orderType = 200,
+                orderType = (int)OrderType.PickUp,
                 _isConfirmed = true,
                 deliveryPrice = 0,
                 regionId = restaurants?.regionId,

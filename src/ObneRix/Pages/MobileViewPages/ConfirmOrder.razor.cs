@@ -437,8 +437,8 @@ namespace ObneRix.Pages.MobileViewPages
                     if (!string.IsNullOrEmpty(orderDetails))
                     {
                         orderDetailsView = JsonConvert.DeserializeObject<OrderDetailsViewModal>(orderDetails);
-                        isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == 200 ? true : false;
-                        isDelivery = orderDetailsView?.orderType == 0;
+                        isPickUp = orderDetailsView._isConfirmed && orderDetailsView?.orderType == (int)OrderType.PickUp ? true : false;
+                        isDelivery = orderDetailsView?.orderType == (int)OrderType.Delivery;
                         StateHasChanged();
                         var getCustomerId = await commonMethod.getCustomerId();
                         string? id = getCustomerId.customerId;
@@ -597,7 +597,7 @@ namespace ObneRix.Pages.MobileViewPages
                             {
                                 localStorageService?.RemoveItemAsync(localStorageKeys.orderDetails);
                                 localStorageService?.RemoveItemAsync(localStorageKeys.CartItems);
-                                isDelivery = createOrder?.order?.orderTypeId == 0 ? true : false;
+                                isDelivery = createOrder?.order?.orderTypeId == (int)OrderType.Delivery ? true : false;
                                 isCash = createOrder?.paymentTypeId == 0 ? true : false;
                                 deliveryOrPreparationTime = CalculateDeliveryOrPreparationTime();
                                 orderNumber = responseCreateOrder.number;

@@ -48,22 +48,20 @@ namespace ObneRix.Pages.MobileViewPages
             polling.Cancel();
             polling = new CancellationTokenSource();
             var stop = polling.Token;
-            // Both sides are cast to int so statusCode and OrderStatus are compared by their
-            // numeric values. The check runs before the first request too, so an order that is
-            // already finished or cancelled is never polled.
-            while ((int)historyDetails.statusCode != (int)OrderStatus.deliveredFinish
-            && (int)historyDetails.statusCode != (int)OrderStatus.cancelled && _shouldRun && !stop.IsCancellationRequested)
+            // The check runs before the first request too, so an order that is already finished
+            // or cancelled is never polled.
+            while (historyDetails.statusCode != OrderStatus.deliveredFinish
+            && historyDetails.statusCode != OrderStatus.cancelled && _shouldRun && !stop.IsCancellationRequested)
             {
                 try
                 {
                     // The number is read from the current historyDetails, so each round asks again
                     // for the same order that was last loaded.
-                    var _Result = await costumerService.GetOrderHistoryDetails(historyDetails?.order?.number, (int)ApplicationType.Web);
-                    historyDetails = _Result;
+                    historyDetails = await costumerService.GetOrderHistoryDetails(historyDetails?.order?.number, (int)ApplicationType.Web);
                     // Recomputed from the fresh status, so the loop ends right after the answer
                     // that reports delivered or cancelled, and that final state is still rendered.
-                    _shouldRun = (int)historyDetails.statusCode != (int)OrderStatus.deliveredFinish &&
-                        (int)historyDetails.statusCode != (int)OrderStatus.cancelled ? true : false;
+                    _shouldRun = historyDetails.statusCode != OrderStatus.deliveredFinish &&
+                        historyDetails.statusCode != OrderStatus.cancelled;
 
                     StateHasChanged();
                 }
@@ -241,7 +239,7 @@ namespace ObneRix.Pages.MobileViewPages
         /// </summary>
         private string stepClass(int minimumStatus)
         {
-            return (int)historyDetails.statusCode >= minimumStatus && (int)historyDetails.statusCode != (int)OrderStatus.cancelled ? "active-svg" : "";
+            return (int)historyDetails.statusCode >= minimumStatus && historyDetails.statusCode != OrderStatus.cancelled ? "active-svg" : "";
         }
 
         /// <summary>
@@ -385,7 +383,7 @@ namespace ObneRix.Pages.MobileViewPages
                 // The final icon is chosen by exact equality with deliveredFinish, not by a
                 // threshold. It therefore lights up only for a delivered order and never for a
                 // cancelled one.
-                if ((int)historyDetails.statusCode == (int)OrderStatus.deliveredFinish)
+                if (historyDetails.statusCode == OrderStatus.deliveredFinish)
                     builder.AddMarkupContent(70, "<img src=\"/assets/images/activeFinishedOrder.svg\" style=\"padding-bottom:5px;\">");
                 else
                     builder.AddMarkupContent(71, "<img src=\"/assets/images/finishedOrder.svg\" style=\"padding-bottom:5px;\">");

@@ -118,7 +118,7 @@ namespace ObneRix.Shared.ComonPages
                 builder.AddAttribute(15, "style", "display:flex; flex-direction:column; row-gap:15px; padding-bottom:150px");
                 builder.OpenElement(16, "span");
                 builder.AddAttribute(17, "class", "fon-size-16px-red-400");
-                builder.AddContent(18, (string)localizer["Your region is"]);
+                builder.AddContent(18, localizer["Your region is"]);
                 builder.CloseElement();
 
                 builder.OpenElement(19, "details");
@@ -182,7 +182,7 @@ namespace ObneRix.Shared.ComonPages
                 builder.AddAttribute(51, "onclick", EventCallback.Factory.Create(this, () => ConirmRegion()));
                 builder.AddAttribute(52, "style", "background-color:#E52D2B");
                 builder.AddAttribute(53, "class", "red-button full-width");
-                builder.AddContent(54, (string)localizer["Yes"]);
+                builder.AddContent(54, localizer["Yes"]);
                 builder.CloseElement();
                 builder.CloseElement();
             }
@@ -200,7 +200,7 @@ namespace ObneRix.Shared.ComonPages
                 builder.OpenElement(62, "span");
                 builder.AddAttribute(63, "class", "fon-size-16px-red-400");
                 builder.AddAttribute(64, "style", "padding-right:5px;");
-                builder.AddContent(65, (string)localizer["Your region is"]);
+                builder.AddContent(65, localizer["Your region is"]);
                 builder.CloseElement();
                 builder.OpenElement(66, "div");
                 builder.AddAttribute(67, "style", "display:flex;");
@@ -210,7 +210,7 @@ namespace ObneRix.Shared.ComonPages
                 builder.CloseElement();
                 builder.AddContent(71, " ");
                 builder.OpenElement(72, "span");
-                builder.AddContent(73, (string)localizer["isYourRegionQeastion"]);
+                builder.AddContent(73, localizer["isYourRegionQeastion"]);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
@@ -236,13 +236,13 @@ namespace ObneRix.Shared.ComonPages
                 builder.AddAttribute(86, "onclick", EventCallback.Factory.Create(this, () => NoButtonClickMethod()));
                 builder.AddAttribute(87, "style", "background-color:#9F9F9F");
                 builder.AddAttribute(88, "class", "red-button full-width");
-                builder.AddContent(89, (string)localizer["No"]);
+                builder.AddContent(89, localizer["No"]);
                 builder.CloseElement();
                 builder.OpenElement(90, "button");
                 builder.AddAttribute(91, "onclick", EventCallback.Factory.Create(this, () => YesButtonOnClickMethod()));
                 builder.AddAttribute(92, "style", "background-color:#E52D2B");
                 builder.AddAttribute(93, "class", "red-button full-width");
-                builder.AddContent(94, (string)localizer["Yes"]);
+                builder.AddContent(94, localizer["Yes"]);
                 builder.CloseElement();
                 builder.CloseElement();
             }

@@ -285,7 +285,7 @@ namespace ObneRix.Shared.Layouts
                     builder.AddContent(76, localizer["Select the type of reception"].Value);
                     builder.CloseElement();
                 }
-                else if (orderDetailsViewModal.orderType == 0)
+                else if (orderDetailsViewModal.orderType == (int)OrderType.Delivery)
                 {
                     builder.OpenElement(77, "span");
                     builder.AddAttribute(78, "style", "color:red; font-size:12px;");
@@ -551,7 +551,7 @@ namespace ObneRix.Shared.Layouts
                 builder.AddContent(280, localizer["Select the type of reception"].Value);
                 builder.CloseElement();
             }
-            else if (orderDetailsViewModal.orderType == 0)
+            else if (orderDetailsViewModal.orderType == (int)OrderType.Delivery)
             {
                 builder.OpenElement(281, "span");
                 builder.AddAttribute(282, "id", "deliveryText");
@@ -1499,7 +1499,7 @@ namespace ObneRix.Shared.Layouts
         {
             try
             {
-                orderDetailsViewModal.orderType = 200;
+                orderDetailsViewModal.orderType = (int)OrderType.PickUp;
                 Models.Costumer.customerID customerID = new Models.Costumer.customerID();
                 List<Models.Regions.RegionsList> regionsList = new List<Models.Regions.RegionsList>();
                 await menuService.GetRegionsList(2);
@@ -1521,7 +1521,7 @@ namespace ObneRix.Shared.Layouts
                         address = restaurant?.address,
                         latitude = restaurant?.latitude,
                         longitude = restaurant?.longitude,
-                        orderType = 200,
+                        orderType = (int)OrderType.PickUp,
                         _isConfirmed = true,
                         name = restaurant?.name,
                         deliveryDuration = menuModel.deliveryDuration,
@@ -1555,7 +1555,7 @@ namespace ObneRix.Shared.Layouts
         {
             try
             {
-                orderDetailsViewModal.orderType = 0;
+                orderDetailsViewModal.orderType = (int)OrderType.Delivery;
                 Models.Costumer.customerID customerID = new Models.Costumer.customerID();
                 if (deliveryPointAddress != null && menuService != null)
                 {
@@ -1603,7 +1603,7 @@ namespace ObneRix.Shared.Layouts
                                     address = deliveryPoint?.address,
                                     latitude = deliveryPoint?.latitude,
                                     longitude = deliveryPoint?.longitude,
-                                    orderType = 0,
+                                    orderType = (int)OrderType.Delivery,
                                     name = deliveryPoint?.name,
                                     _isConfirmed = true,
                                     deliveryDuration = menuModel.deliveryDuration,
@@ -1634,7 +1634,7 @@ namespace ObneRix.Shared.Layouts
                                 else
                                 {
                                     infoModalGlobal = "grid";
-                                    error.error = (string)localizer["NoDeliveryServiceInSelectedRegion"];
+                                    error.error = localizer["NoDeliveryServiceInSelectedRegion"];
                                 }
                                 this.StateHasChanged();
                             }
@@ -1649,7 +1649,7 @@ namespace ObneRix.Shared.Layouts
                 if (string.IsNullOrEmpty(ex.Message))
                 {
                     _notOrderAble = true;
-                    error.error = (string)$@"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
+                    error.error = $@"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
                     infoModalGlobal = "grid";
                     this.StateHasChanged();
                     return;
@@ -1670,7 +1670,7 @@ namespace ObneRix.Shared.Layouts
         {
             infoModalGlobal = "grid";
             error = new Error();
-            error.error = (string)localizer["couldNotFindUserLocation"];
+            error.error = localizer["couldNotFindUserLocation"];
             this.StateHasChanged();
         }
 

@@ -75,7 +75,7 @@ namespace ObneRix.Shared.Layouts
             builder.AddAttribute(19, "style", "user-select: none; touch-action: none;");
             // Label text comes from the localizer's resource keys, so it follows the current
             // culture.
-            builder.AddContent(20, (string)localizer["Menu"]);
+            builder.AddContent(20, localizer["Menu"]);
             builder.CloseElement();
             builder.CloseElement();
 
@@ -89,7 +89,7 @@ namespace ObneRix.Shared.Layouts
             builder.OpenElement(27, "span");
             builder.AddAttribute(28, "class", (ActiveComponent == "favorites" ? "acitive-string" : "in-active-string") + " select-restrict");
             builder.AddAttribute(29, "style", "user-select: none; touch-action: none;");
-            builder.AddContent(30, (string)localizer["Favorites"]);
+            builder.AddContent(30, localizer["Favorites"]);
             builder.CloseElement();
             builder.CloseElement();
 
@@ -103,7 +103,7 @@ namespace ObneRix.Shared.Layouts
             builder.OpenElement(37, "span");
             builder.AddAttribute(38, "class", (ActiveComponent == "cart" ? "acitive-string" : "in-active-string") + " select-restrict");
             builder.AddAttribute(39, "style", "user-select: none; touch-action: none;");
-            builder.AddContent(40, (string)localizer["Cart"]);
+            builder.AddContent(40, localizer["Cart"]);
             builder.CloseElement();
             builder.CloseElement();
 
@@ -117,7 +117,7 @@ namespace ObneRix.Shared.Layouts
             builder.OpenElement(47, "span");
             builder.AddAttribute(48, "class", (ActiveComponent == "profile" ? "acitive-string" : "in-active-string") + " select-restrict");
             builder.AddAttribute(49, "style", "user-select: none; touch-action: none;");
-            builder.AddContent(50, (string)localizer["Profile"]);
+            builder.AddContent(50, localizer["Profile"]);
             builder.CloseElement();
             builder.CloseElement();
 

@@ -96,7 +96,7 @@ namespace ObneRix.Shared.Layouts
             {
                 builder.OpenElement(23, "span");
                 builder.AddAttribute(24, "style", addressStyle);
-                builder.AddContent(25, (string)localizer["Delivery or takeaway"]);
+                builder.AddContent(25, localizer["Delivery or takeaway"]);
                 builder.CloseElement();
             }
             else
@@ -115,16 +115,16 @@ namespace ObneRix.Shared.Layouts
                 builder.OpenElement(30, "span");
                 builder.AddAttribute(31, "style", orderTypeStyle);
                 builder.AddAttribute(32, "class", "light-font-family");
-                builder.AddContent(33, (string)localizer["Select the type of reception"]);
+                builder.AddContent(33, localizer["Select the type of reception"]);
                 builder.CloseElement();
             }
-            else if (orderDetailsViewModal.orderType == 0)
+            else if (orderDetailsViewModal.orderType == (int)OrderType.Delivery)
             {
                 builder.OpenElement(34, "span");
                 builder.AddAttribute(35, "id", "deliveryText");
                 builder.AddAttribute(36, "style", orderTypeStyle);
                 builder.AddAttribute(37, "class", "light-font-family");
-                builder.AddContent(38, (string)localizer["Delivery"]);
+                builder.AddContent(38, localizer["Delivery"]);
                 builder.CloseElement();
             }
             else
@@ -132,7 +132,7 @@ namespace ObneRix.Shared.Layouts
                 builder.OpenElement(39, "span");
                 builder.AddAttribute(40, "style", orderTypeStyle);
                 builder.AddAttribute(41, "class", "light-font-family");
-                builder.AddContent(42, (string)localizer["Pickup"]);
+                builder.AddContent(42, localizer["Pickup"]);
                 builder.CloseElement();
             }
 

@@ -186,7 +186,7 @@ namespace ObneRix.Shared.Modals
             builder.AddAttribute(82, CssScope);
             // LocalizedString converts to its text. A key missing from the resources yields the
             // key name itself, here "Add".
-            builder.AddContent(83, (string)localizer["Add"]);
+            builder.AddContent(83, localizer["Add"]);
             builder.CloseElement();
             builder.CloseElement();
 
