@@ -705,8 +705,8 @@ namespace ObneRix.Pages
                                         }
                                     }
 
-                                    OrderItemViewModel item2 = new OrderItemViewModel();
-                                    stateContainer?.SetTempCartItem(item2);
+                                    OrderItemViewModel emptyCartItem = new OrderItemViewModel();
+                                    stateContainer?.SetTempCartItem(emptyCartItem);
                                     if (localStorageService != null)
                                     {
                                         await localStorageService.RemoveItemAsync(localStorageKeys.tempCartItem);

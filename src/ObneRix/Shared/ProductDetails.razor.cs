@@ -241,10 +241,10 @@ namespace ObneRix.Shared
 
                         if (orderItemViewModels.Any(x => x.imageByte != null))
                         {
-                            List<OrderItemViewModel> orderItemViewModels2 = new List<OrderItemViewModel>();
+                            List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                             foreach (var item in orderItemViewModels)
                             {
-                                OrderItemViewModel OrderItemViewModel1 = new OrderItemViewModel
+                                OrderItemViewModel temp = new OrderItemViewModel
                                 {
                                     imageByte = item.imageByte,
                                     imagePath = item.imagePath,
@@ -255,14 +255,14 @@ namespace ObneRix.Shared
                                     quantity = item.quantity,
                                     totalProducts = item.totalProducts
                                 };
-                                orderItemViewModels2.Add(OrderItemViewModel1);
+                                tempItemViewModels.Add(temp);
                                 item.imageByte = null;
                             }
                             var serilizedData = JsonConvert.SerializeObject(orderItemViewModels);
                             localStorageService?.SetItemAsync(localStorageKeys.CartItems, serilizedData);
                             orderItemViewModels.Clear();
                             orderItemViewModels = new List<OrderItemViewModel>();
-                            orderItemViewModels.AddRange(orderItemViewModels2);
+                            orderItemViewModels.AddRange(tempItemViewModels);
                             StateHasChanged();
                         }
                         else
@@ -299,10 +299,10 @@ namespace ObneRix.Shared
 
             if (orderItemViewModels.Any(x => x.imageByte != null))
             {
-                List<OrderItemViewModel> orderItemViewModels2 = new List<OrderItemViewModel>();
+                List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                 foreach (var item in orderItemViewModels)
                 {
-                    OrderItemViewModel OrderItemViewModel1 = new OrderItemViewModel
+                    OrderItemViewModel temp = new OrderItemViewModel
                     {
                         imageByte = item.imageByte,
                         imagePath = item.imagePath,
@@ -313,14 +313,14 @@ namespace ObneRix.Shared
                         quantity = item.quantity,
                         totalProducts = item.totalProducts
                     };
-                    orderItemViewModels2.Add(OrderItemViewModel1);
+                    tempItemViewModels.Add(temp);
                     item.imageByte = null;
                 }
                 var serilizedData = JsonConvert.SerializeObject(orderItemViewModels);
                 localStorageService?.SetItemAsync(localStorageKeys.CartItems, serilizedData);
                 orderItemViewModels.Clear();
                 orderItemViewModels = new List<OrderItemViewModel>();
-                orderItemViewModels.AddRange(orderItemViewModels2);
+                orderItemViewModels.AddRange(tempItemViewModels);
                 StateHasChanged();
             }
             else
@@ -341,10 +341,10 @@ namespace ObneRix.Shared
                 }
                 if (orderItemViewModels.Any(x => x.imageByte != null))
                 {
-                    List<OrderItemViewModel> orderItemViewModels2 = new List<OrderItemViewModel>();
+                    List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                     foreach (var item in orderItemViewModels)
                     {
-                        OrderItemViewModel OrderItemViewModel1 = new OrderItemViewModel
+                        OrderItemViewModel temp = new OrderItemViewModel
                         {
                             imageByte = item.imageByte,
                             imagePath = item.imagePath,
@@ -355,14 +355,14 @@ namespace ObneRix.Shared
                             quantity = item.quantity,
                             totalProducts = item.totalProducts
                         };
-                        orderItemViewModels2.Add(OrderItemViewModel1);
+                        tempItemViewModels.Add(temp);
                         item.imageByte = null;
                     }
                     var serilizedData = JsonConvert.SerializeObject(orderItemViewModels);
                     localStorageService?.SetItemAsync(localStorageKeys.CartItems, serilizedData);
                     orderItemViewModels.Clear();
                     orderItemViewModels = new List<OrderItemViewModel>();
-                    orderItemViewModels.AddRange(orderItemViewModels2);
+                    orderItemViewModels.AddRange(tempItemViewModels);
                     StateHasChanged();
                 }
                 else

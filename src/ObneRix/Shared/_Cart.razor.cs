@@ -212,7 +212,7 @@ namespace ObneRix.Shared
 
                                     if (orderItemView.Any(x => x.imageByte != null))
                                     {
-                                        List<OrderItemViewModel> orderim = new List<OrderItemViewModel>();
+                                        List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                                         foreach (var item in orderItemView)
                                         {
                                             OrderItemViewModel orderItem = new OrderItemViewModel()
@@ -226,14 +226,14 @@ namespace ObneRix.Shared
                                                 quantity = item.quantity,
                                                 totalProducts = item.totalProducts
                                             };
-                                            orderim.Add(orderItem);
+                                            tempItemViewModels.Add(orderItem);
                                             item.imageByte = null;
                                         }
                                         var jsonTemp = JsonConvert.SerializeObject(orderItemView);
                                         localStorageService?.SetItemAsync(localStorageKeys.CartItems, jsonTemp);
                                         orderItemView.Clear();
                                         orderItemView = new List<OrderItemViewModel>();
-                                        orderItemView.AddRange(orderim);
+                                        orderItemView.AddRange(tempItemViewModels);
                                         StateHasChanged();
                                     }
                                     else
@@ -345,7 +345,7 @@ namespace ObneRix.Shared
             }
             if (orderItemView.Any(x => x.imageByte != null))
             {
-                List<OrderItemViewModel> orderim = new List<OrderItemViewModel>();
+                List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                 foreach (var item in orderItemView)
                 {
                     OrderItemViewModel orderItem = new OrderItemViewModel()
@@ -359,14 +359,14 @@ namespace ObneRix.Shared
                         quantity = item.quantity,
                         totalProducts = item.totalProducts
                     };
-                    orderim.Add(orderItem);
+                    tempItemViewModels.Add(orderItem);
                     item.imageByte = null;
                 }
                 var jsonTemp = JsonConvert.SerializeObject(orderItemView);
                 localStorageService?.SetItemAsync(localStorageKeys.CartItems, jsonTemp);
                 orderItemView.Clear();
                 orderItemView = new List<OrderItemViewModel>();
-                orderItemView.AddRange(orderim);
+                orderItemView.AddRange(tempItemViewModels);
                 StateHasChanged();
             }
             else
@@ -387,7 +387,7 @@ namespace ObneRix.Shared
                 orderItemView.FirstOrDefault(a => a.productId == products.productId).quantity = orderItemView.FirstOrDefault(a => a?.productId == products?.productId)?.quantity+1;
                 if (orderItemView.Any(x => x.imageByte != null))
                 {
-                    List<OrderItemViewModel> orderim = new List<OrderItemViewModel>();
+                    List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                     foreach (var item in orderItemView)
                     {
                         OrderItemViewModel orderItem = new OrderItemViewModel()
@@ -401,14 +401,14 @@ namespace ObneRix.Shared
                             quantity = item.quantity,
                             totalProducts = item.totalProducts
                         };
-                        orderim.Add(orderItem);
+                        tempItemViewModels.Add(orderItem);
                         item.imageByte = null;
                     }
                     var jsonTemp = JsonConvert.SerializeObject(orderItemView);
                     localStorageService?.SetItemAsync(localStorageKeys.CartItems, jsonTemp);
                     orderItemView.Clear();
                     orderItemView = new List<OrderItemViewModel>();
-                    orderItemView.AddRange(orderim);
+                    orderItemView.AddRange(tempItemViewModels);
                     StateHasChanged();
                 }
                 else
@@ -427,7 +427,7 @@ namespace ObneRix.Shared
             orderItemView?.RemoveAll(a => a.productId == products?.productId);
             if (orderItemView.Any(x => x.imageByte != null))
             {
-                List<OrderItemViewModel> orderim = new List<OrderItemViewModel>();
+                List<OrderItemViewModel> tempItemViewModels = new List<OrderItemViewModel>();
                 foreach (var item in orderItemView)
                 {
                     OrderItemViewModel orderItem = new OrderItemViewModel()
@@ -441,14 +441,14 @@ namespace ObneRix.Shared
                         quantity = item.quantity,
                         totalProducts = item.totalProducts
                     };
-                    orderim.Add(orderItem);
+                    tempItemViewModels.Add(orderItem);
                     item.imageByte = null;
                 }
                 var jsonTemp = JsonConvert.SerializeObject(orderItemView);
                 localStorageService?.SetItemAsync(localStorageKeys.CartItems, jsonTemp);
                 orderItemView.Clear();
                 orderItemView = new List<OrderItemViewModel>();
-                orderItemView.AddRange(orderim);
+                orderItemView.AddRange(tempItemViewModels);
                 StateHasChanged();
             }
             else
