@@ -8,7 +8,6 @@
  * left out. The loading and _isEmpty flags choose between the spinner, the product grid and the
  * empty-list component.
  */
-#pragma warning disable 1591
 
 namespace ObneRix.Shared
 {
@@ -1020,4 +1019,3 @@ namespace ObneRix.Shared
     }
 }
 
-#pragma warning restore 1591
