@@ -403,15 +403,13 @@ namespace ObneRix.Shared
                 if (string.IsNullOrEmpty(ex.Message))
 				{
 					error.error = $"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
-					infoModalGlobal = "grid";
-					StateHasChanged();
 				}
 				else
 				{
 					this.error = Error.From(ex.Message);
-					infoModalGlobal = "grid";
-					StateHasChanged();
 				}
+				infoModalGlobal = "grid";
+				StateHasChanged();
 			}
 		}
 

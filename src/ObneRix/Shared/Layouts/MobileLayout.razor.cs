@@ -1650,12 +1650,11 @@ namespace ObneRix.Shared.Layouts
                 {
                     _notOrderAble = true;
                     error.error = $@"{localizer["AtThisTimeOrdersWillNotBeAccepted"]}";
-                    infoModalGlobal = "grid";
-                    this.StateHasChanged();
-                    return;
                 }
-
-                error = Error.From(ex.Message);
+                else
+                {
+                    error = Error.From(ex.Message);
+                }
                 infoModalGlobal = "grid";
                 this.StateHasChanged();
             }
